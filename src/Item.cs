@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Random = UnityEngine.Random;
 
 namespace Crossfire {
 public class Item : EntityBase {

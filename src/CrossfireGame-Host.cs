@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Crossfire
+{
+	public partial class CrossfireGame
+	{
+		public GameManager game_manager;
+	}
+}

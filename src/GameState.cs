@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace Crossfire
+{
+	public enum GameState
+	{
+		GS_PROFILE,
+		GS_MAIN_MENU,
+		GS_MODE_SELECT,
+		GS_WAVE_SELECT,
+		GS_STORY,
+		GS_GAMEPLAY,
+		GS_OPTIONS,
+		GS_CONTROLS,
+		GS_UNLOCKS,
+		GS_ACHIEVEMENTS,
+		GS_LEADERBOARDS,
+		GS_MUSIC_PLAYER,
+		GS_VICTORY_POINTS,
+		GS_VICTORY_POINTS2,
+		GS_ENDING
+	}
+}
