@@ -14,6 +14,12 @@ namespace PreviewLabs
 		static Dictionary<string, char> types = new Dictionary<string, char>();
 		static string loaded_path;
 
+		// Called by the stand-in engine's FrameLoop.Reset: the next call reads the file again, as a new start would.
+		internal static void Forget()
+		{
+			loaded_path = null;
+		}
+
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.txt"); } }
 
 		// Reads the file the first time, and again whenever the data folder changes.

@@ -76,6 +76,7 @@ namespace UnityEngine
 			Time.time = 0f;
 			Time.frameCount = 0;
 			Application.quit_requested = false;
+			PreviewLabs.PlayerPrefs.Forget();
 		}
 	}
 }

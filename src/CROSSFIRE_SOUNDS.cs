@@ -1,0 +1,22 @@
+namespace Crossfire {
+	// Enemy cues. They share PlayCue's table with the literal ids the other code plays
+	// (0, 1, 3, 17-23, 26-31, 33-35, 37, 38, 40), so they take the free ids.
+	public enum CROSSFIRE_SOUNDS {
+		ENEMY_SPAWN = 2,
+		ENEMY_SPAWN_UFO = 4,
+		ENEMY_HIT = 5,
+		ENEMY_DEFLECT = 6,
+		ENEMY_SHIELD = 7,
+		ENEMY_WARP = 8,
+		ENEMY_SUPER_FLIP = 9,
+		ENEMY_MEGABLOCKER_WARP_BLOCK = 10,
+		ENEMY_SMALL_EXPLODE1 = 11,
+		ENEMY_SMALL_EXPLODE3 = 12,
+		ENEMY_SMALL_EXPLODE4 = 13,
+		ENEMY_SMALL_EXPLODE_MINE = 14,
+		ENEMY_SMALL_EXPLODE_SPREAD = 15,
+		ENEMY_SMALL_EXPLODE_TRIPLE = 16,
+		BOSS_UFO_DESTROY = 24,
+		BOSS_SUPERVISOR_KILL = 25
+	}
+}
