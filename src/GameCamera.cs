@@ -11,8 +11,8 @@ namespace Crossfire
         public const float SHAKE_FADE = 4f;         // strength lost per second
         public const float SHAKE_PIXELS = 10f;      // offset in px at strength 1
 
-        // mouse sensitivity option 0..4: how far from the centre the slider goes per px of mouse
-        public static float[] MOUSE_SENS = { 1f, 1.15f, 1.3f, 1.5f, 1.75f };
+        // mouse sensitivity option 0..4 (2 = MEDIUM follows the cursor): slider px per mouse px from the centre
+        public static float[] MOUSE_SENS = { 0.85f, 0.92f, 1f, 1.15f, 1.3f };
 
         public CrossfireGame game;
 

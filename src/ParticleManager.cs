@@ -64,7 +64,7 @@ namespace Crossfire
                     next_free = (i + 1) % MAX_PARTICLES;
                     particle[i].CreatePulse(pos, dir, speed, decay, friction, rot, rot_speed, scale, growth, hue_min, hue_max, sat, alpha, tex);
                     particle[i].color = HSBColor.ConvertToColor(Random.Range(hue_min, hue_max), sat, 1f);
-                    particle[i].color.a = Mathf.Min(1f, alpha);
+                    particle[i].color.a = alpha < 1f ? 1f - (1f - alpha) * (1f - alpha) : 1f;
                     return;
                 }
             }

@@ -37,28 +37,14 @@ namespace Crossfire
 			// Update recolours from hue_min/hue_max/saturation, so give it the hue and saturation of clr.
 			float max = Mathf.Max(clr.r, Mathf.Max(clr.g, clr.b));
 			float d = max - Mathf.Min(clr.r, Mathf.Min(clr.g, clr.b));
-			hue_min = 0f;
+			float hue = 0f;
 			if (d > 0f) {
-				if (max == clr.r) hue_min = (clr.g - clr.b) / d / 6f;
-				else if (max == clr.g) hue_min = ((clr.b - clr.r) / d + 2f) / 6f;
-				else hue_min = ((clr.r - clr.g) / d + 4f) / 6f;
+				if (max == clr.r) hue = (clr.g - clr.b) / d / 6f;
+				else if (max == clr.g) hue = ((clr.b - clr.r) / d + 2f) / 6f;
+				else hue = ((clr.r - clr.g) / d + 4f) / 6f;
 			}
-			hue_max = hue_min;
-			saturation = max > 0f ? d / max : 0f;
+			CreatePulse(pos, dir, spd, dcy, frc, rot, rot_spd, scl, grw, hue, hue, max > 0f ? d / max : 0f, a, tx);
 			color = clr;
-			alpha = a;
-			position = pos;
-			decay = dcy;
-			speed = spd;
-			friction = frc;
-			direction = dir;
-			rotation = rot;
-			rot_speed = rot_spd;
-			scale.x = scl.x;
-			scale.y = scl.y;
-			growth = grw;
-			alive = true;
-			tex_index = tx;
 		}
 		
 		public void CreatePulse (Vector2 pos, Vector2 dir, float spd, float dcy,float frc, float rot, float rot_spd, Vector2 scl, Vector2 grw, float ch_min, float ch_max, float cs, float a, int tx)

@@ -170,13 +170,24 @@ namespace Crossfire {
 				}
 			}
 
-			// Generators shield the rest; in the middle unless a mega sits there
-			for (int i = 0; i < generators; i++) {
-				if (megas % 2 == 0) {
-					plan[2 + i, 5 + i] = (int)EnemyType.SUPERVISOR;
-				} else {
-					plan[2 + i, i * 11] = (int)EnemyType.SUPERVISOR;
+			// A generator shields the rest, so it must stay open to fire from one side: a MEGASHIELD in the
+			// middle rows gets its columns cleared above, a SUPERVISOR sits in the formation's top (then bottom) row
+			for (int m = 0; m < megas; m++) {
+				int s = start + m;
+				if (MEGA_ROW[s] == 2 && plan[2, MEGA_COL[s]] == (int)EnemyType.MEGASHIELD) {
+					for (int r = 0; r < 2; r++) {
+						plan[r, MEGA_COL[s]] = -1;
+						plan[r, MEGA_COL[s] + 1] = -1;
+					}
 				}
+			}
+			for (int i = 0; i < generators; i++) {
+				int gr = i == 0 ? r0 : r0 + rows - 1;
+				int gc = i == 0 ? 5 : 6;
+				if (plan[gr, gc] == -2 || IsMegaCell(gr, gc)) {
+					gc = i * 11;
+				}
+				plan[gr, gc] = (int)EnemyType.SUPERVISOR;
 			}
 
 			for (int i = 0; i < COLUMNS; i++) {
@@ -194,6 +205,11 @@ namespace Crossfire {
 			// A UFO crosses now and then
 			ufo_pending = wave >= 8 && !swarm && (bonus || wave % 3 == 2);
 			ufo_timer = Random.Range(4f, 10f);
+		}
+
+		public bool IsMegaCell(int r, int c)
+		{
+			return r < ROWS - 1 && c < COLUMNS - 1 && plan[r + 1, c + 1] == -2;
 		}
 
 		public void Update()
