@@ -78,6 +78,9 @@ public static class Program
 			{
 				if (!e.active) continue;
 				string text = Join(e.display_string, e.display_string2, e.display_string3, e.display_string4);
+				// These two draw the profile names themselves, not their strings.
+				if (e.type == UIElementType.MENU_PROFILE) text = Join(game.profile_names[e.special2], text);
+				if (e.type == UIElementType.PROFILE_NAME) text = Join(game.profile_name, text);
 				if (text == "") continue;
 				sb.Append(" [");
 				if (e.flash) sb.Append('*');

@@ -6,7 +6,7 @@ namespace Crossfire
     public class AudioLayer : MonoBehaviour
     {
         public const int NUM_TRACKS = 9;	// chapters 0..5, 6 menus, 7 ending, 8 story
-        public const int NUM_CUES = 64;
+        public const int NUM_CUES = 41;	// cues 0..40 (PlayCue(40) is the highest used)
         public const int NUM_CUE_SOURCES = 4;
         public const float TRACK_LENGTH = 180.0f;
         public const float CUE_LENGTH = 0.5f;

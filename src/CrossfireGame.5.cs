@@ -306,6 +306,8 @@ namespace Crossfire
 											pos.y += MENU_SPACING_LARGE;
 											menu_ui [1] = ui_manager[1].CreateUIElement (pos, 8000, UIElementType.MEDIUM_MENU_ITEM, "BACK");
 											menu_rect [1] = RectButtonSmall (pos);
+											menu_selection = 1;
+											HighlightSelection (2, 1, menu_selection);
 
 											// Next Update Stage
 											sub_state = 2;
@@ -371,6 +373,7 @@ namespace Crossfire
 								stats [unlock_selection].high_wave_hyper = start_waves[unlock_selection];
 
 								upgrade_screen_unlocked = true;
+								SaveStats ();
 
 								sub_state = 0;
 								state_timer = 0;

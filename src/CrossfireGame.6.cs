@@ -154,6 +154,7 @@ namespace Crossfire{
                                         if (profile_names[profile_new] != string.Empty){
                                             profile_current = profile_new;
                                             LoadStats();
+                                            SaveStats();
                                             profile_name = profile_names[profile_current];
                                             ui_manager[1].DestroyAll();
                                             next_game_state = GameState.GS_MAIN_MENU;
@@ -170,7 +171,6 @@ namespace Crossfire{
                                         }
                                         break;
                                     case 6:
-                                        profile_current = profile_new;
                                         sub_state = 4;
                                         audio.PlayCueUI(35);
                                         break;
@@ -322,6 +322,7 @@ namespace Crossfire{
                             switch (menu_selection){
                                 //YES
                                 case 0:
+                                    profile_current = profile_new;
                                     DataWipe(false, profile_current);
                                     SaveStats();
                                     ui_manager[1].ui_element[menu_ui[profile_new]].display_string = string.Empty;

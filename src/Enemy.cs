@@ -1389,9 +1389,9 @@ namespace Crossfire {
 
 					int c = UnityEngine.Random.Range(0, open_count);
 
-					if (c > open_count)
+					if (open_count == 0)
 					{
-						c = open_count;
+						break;
 					}
 
 					game.row_manager.row_enemy[row, column] = -1;
