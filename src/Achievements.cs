@@ -29,6 +29,7 @@ namespace Crossfire
 		public long[] achieve_value = new long[CrossfireAchievements.NUM_ACHIEVEMENTS];
 		public bool[] achieve_complete = new bool[CrossfireAchievements.NUM_ACHIEVEMENTS];
 		public int achievement_count;
+		public bool[] achieve_popup = new bool[CrossfireAchievements.NUM_ACHIEVEMENTS];
 
 		// Variety sets: powerup kinds, enemy types, chapters beaten normal / dark, chapters beaten on the hardest (i + 6 dark)
 		public bool[] items_collected = new bool[3];
@@ -101,15 +102,26 @@ namespace Crossfire
 
 			achieve_complete[id] = true;
 			achievement_count = GetAchievementCount();
+			achieve_popup[id] = true;
+		}
 
-			// Popups that arrive while another is showing sit above it
-			Vector2 pos = CrossfireGame.SCREEN_CENTER + Vector2.up * (game.achieve_timer > 0 ? 255f : 300f);
-			int e = game.ui_manager[2].CreateUIElement(pos, 9000, UIElementType.SMALL_POPUP, "ACHIEVEMENT - " + achieve_name[id]);
-			if (e > -1)
+		// After the frame's update (GameManager.Update), so a popup outlives a run end that clears the screens.
+		// Popups that arrive while another is showing sit above it.
+		public void ShowPopups()
+		{
+			float y = game.achieve_timer > 0 ? 255f : 300f;
+			for (int id = 0; id < CrossfireAchievements.NUM_ACHIEVEMENTS; id++)
 			{
-				game.ui_manager[2].ui_element[e].death_timer = 3f;
+				if (!achieve_popup[id]) continue;
+				achieve_popup[id] = false;
+				int e = game.ui_manager[2].CreateUIElement(CrossfireGame.SCREEN_CENTER + Vector2.up * y, 9000, UIElementType.SMALL_POPUP, "ACHIEVEMENT - " + achieve_name[id]);
+				if (e > -1)
+				{
+					game.ui_manager[2].ui_element[e].death_timer = 3f;
+				}
+				game.achieve_timer = 3f;
+				y -= 45f;
 			}
-			game.achieve_timer = 3f;
 		}
 	}
 }

@@ -64,6 +64,7 @@ namespace Crossfire
 			Vector3 mouse = Input.mousePosition;
 			game.mouse_position = new Vector2(mouse.x * 1280.0f / Screen.width, (Screen.height - mouse.y) * 720.0f / Screen.height);
 			game.Update();
+			game.achievements.ShowPopups();
 			game.Draw();
 		}
 	}
