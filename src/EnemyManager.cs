@@ -109,7 +109,8 @@ namespace Crossfire {
 		{
 			for (int i = 0; i < MAX_ENEMIES; i++)
 			{
-				if (enemy[i].alive && enemy[i].locked && enemy[i].row == row)
+				// One still at alpha 0 (spawned this frame) would start a fade-out that never runs, and stay unseen.
+				if (enemy[i].alive && enemy[i].locked && enemy[i].row == row && enemy[i].alpha > 0.0f)
 				{
 					enemy[i].RowFlip();
 				}
