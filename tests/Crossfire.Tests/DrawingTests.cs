@@ -10,7 +10,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void MainMenuMeshHoldsTheGlyphsOfItsStringsTheStarsAndTheBorders()
 		{
-			CrossfireGame game = ToMainMenu();
+			CrossfireGame game = GameHost.NewPlayer();
 			Mesh mesh = game.render_layer.mesh;
 			Vector3[] v = mesh.vertices;
 			Vector2[] uv = mesh.uv;
@@ -34,7 +34,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void AQuieterFrameBlanksTheQuadsLeftFromABusierOne()
 		{
-			CrossfireGame game = ToMainMenu();
+			CrossfireGame game = GameHost.NewPlayer();
 			GameHost.Press(KeyCode.DownArrow);
 			GameHost.Press(KeyCode.DownArrow);
 			GameHost.Press(KeyCode.Return);
@@ -128,19 +128,10 @@ namespace Crossfire.Tests
 				Assert.Equal(1f, c[q * 4].a);
 		}
 
-		private static CrossfireGame ToMainMenu()
-		{
-			CrossfireGame game = GameHost.Boot();
-			GameHost.Frames(40);
-			GameHost.Type("ace");
-			GameHost.Press(KeyCode.Return);
-			return game;
-		}
-
 		// Main menu, chapter select, wave select, story, then the first wave once its enemies are in.
 		private static CrossfireGame ToPlay()
 		{
-			CrossfireGame game = ToMainMenu();
+			CrossfireGame game = GameHost.NewPlayer();
 			for (int i = 0; i < 4; i++)
 				GameHost.Press(KeyCode.Return);
 			GameHost.Frames(200);

@@ -31,6 +31,21 @@ namespace Crossfire.Tests
 			return Boot(NewDataFolder());
 		}
 
+		// A fresh start on which the player names a profile ACE and reaches the main menu.
+		public static CrossfireGame NewPlayer(string data_folder)
+		{
+			CrossfireGame game = Boot(data_folder);
+			FrameLoop.Run(40);
+			Type("ace");
+			Press(KeyCode.Return);
+			return game;
+		}
+
+		public static CrossfireGame NewPlayer()
+		{
+			return NewPlayer(NewDataFolder());
+		}
+
 		public static void Frames(int n)
 		{
 			FrameLoop.Run(n);

@@ -6,15 +6,6 @@ namespace Crossfire.Tests
 	// Profiles, chapter and wave select, story, options, controls, quit and the mouse, driven through the menus.
 	public class MenuTests
 	{
-		static CrossfireGame NewPlayer(string data)
-		{
-			CrossfireGame game = GameHost.Boot(data);
-			GameHost.Frames(40);
-			GameHost.Type("ace");
-			GameHost.Press(KeyCode.Return);
-			return game;
-		}
-
 		// Presses a key within a screen that already takes input, for one frame and one more.
 		static void Tap(KeyCode key, int times)
 		{
@@ -62,7 +53,7 @@ namespace Crossfire.Tests
 		public void ProfilesAreCreatedSelectedAndDeletedForGood()
 		{
 			string data = GameHost.NewDataFolder();
-			CrossfireGame game = NewPlayer(data);
+			CrossfireGame game = GameHost.NewPlayer(data);
 			PickSlot(1, 4);
 			GameHost.Frames(40);
 			GameHost.Type("bob");
@@ -115,7 +106,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void ChapterSelectPagesToTheDarkChaptersAndBack()
 		{
-			CrossfireGame game = NewPlayer(GameHost.NewDataFolder());
+			CrossfireGame game = GameHost.NewPlayer();
 			game.stats[0].high_wave_hyper = 1;
 			GameHost.Press(KeyCode.Return);
 			Assert.Equal(GameState.GS_MODE_SELECT, game.game_state);
@@ -142,7 +133,7 @@ namespace Crossfire.Tests
 		public void AChapterBoughtEarlyStaysOpenAfterARestart()
 		{
 			string data = GameHost.NewDataFolder();
-			CrossfireGame game = NewPlayer(data);
+			CrossfireGame game = GameHost.NewPlayer(data);
 			game.victory_points = 200;
 			GameHost.Press(KeyCode.Return);
 			Tap(KeyCode.RightArrow, 1);
@@ -158,7 +149,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void WaveSelectSetsStartDifficultyAndTheSuperfireStarterOnlyWithVictoryPoints()
 		{
-			CrossfireGame game = NewPlayer(GameHost.NewDataFolder());
+			CrossfireGame game = GameHost.NewPlayer();
 			game.stats[0].high_wave = 25;
 			GameHost.Press(KeyCode.Return);
 			GameHost.Press(KeyCode.Return);
@@ -190,7 +181,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void StartFromTheFirstWaveTellsTheChaptersStoryThenPlays()
 		{
-			CrossfireGame game = NewPlayer(GameHost.NewDataFolder());
+			CrossfireGame game = GameHost.NewPlayer();
 			GameHost.Press(KeyCode.Return);
 			GameHost.Press(KeyCode.Return);
 			GameHost.Press(KeyCode.Return);
@@ -207,7 +198,7 @@ namespace Crossfire.Tests
 		public void EveryOptionChangesAndSurvivesARestart()
 		{
 			string data = GameHost.NewDataFolder();
-			CrossfireGame game = NewPlayer(data);
+			CrossfireGame game = GameHost.NewPlayer(data);
 			Tap(KeyCode.DownArrow, 3);
 			GameHost.Press(KeyCode.Return);
 			Assert.Equal(GameState.GS_OPTIONS, game.game_state);
@@ -234,7 +225,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void ControlsCycleEachSchemeAndNameItsButtons()
 		{
-			CrossfireGame game = NewPlayer(GameHost.NewDataFolder());
+			CrossfireGame game = GameHost.NewPlayer();
 			Tap(KeyCode.DownArrow, 3);
 			GameHost.Press(KeyCode.Return);
 			Tap(KeyCode.UpArrow, 2);
@@ -262,7 +253,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void QuitGameAsksAndEndsTheProgramOnYes()
 		{
-			CrossfireGame game = NewPlayer(GameHost.NewDataFolder());
+			CrossfireGame game = GameHost.NewPlayer();
 			Tap(KeyCode.UpArrow, 1);
 			GameHost.Press(KeyCode.Return);
 			GameHost.Press(KeyCode.Return);
@@ -279,7 +270,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void AClickSelectsTheItemUnderTheMouseAndNothingElse()
 		{
-			CrossfireGame game = NewPlayer(GameHost.NewDataFolder());
+			CrossfireGame game = GameHost.NewPlayer();
 			Click(100, 700);
 			Assert.Equal(GameState.GS_MAIN_MENU, game.game_state);
 			Click(640, 400);

@@ -8,10 +8,8 @@ namespace Crossfire.Tests
 		// A new profile through the menus into wave 1, its grid spawned.
 		private static CrossfireGame StartWave()
 		{
-			CrossfireGame game = GameHost.Boot();
-			GameHost.Frames(40);
-			GameHost.Type("ace");
-			for (int i = 0; i < 5; i++)
+			CrossfireGame game = GameHost.NewPlayer();
+			for (int i = 0; i < 4; i++)
 			{
 				GameHost.Press(KeyCode.Return);
 			}

@@ -7,15 +7,6 @@ namespace Crossfire.Tests
 	// Scores and bests, victory points, unlocks, achievements and the leaderboards, through the menus and a run.
 	public class ProgressTests
 	{
-		static CrossfireGame NewPlayer(string data)
-		{
-			CrossfireGame game = GameHost.Boot(data);
-			GameHost.Frames(40);
-			GameHost.Type("ace");
-			GameHost.Press(KeyCode.Return);
-			return game;
-		}
-
 		// Main menu -> chapter 1, normal difficulty -> story -> play.
 		static void StartChapter1()
 		{
@@ -49,7 +40,7 @@ namespace Crossfire.Tests
 		public void ARunsScoreBecomesTheBestOnChapterSelectAndStaysAfterARestart()
 		{
 			string data = GameHost.NewDataFolder();
-			CrossfireGame game = NewPlayer(data);
+			CrossfireGame game = GameHost.NewPlayer(data);
 			StartChapter1();
 			Assert.Equal(GameState.GS_GAMEPLAY, game.game_state);
 			game.AddScore(1000);
@@ -69,7 +60,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void ClearingAWaveEarnsVictoryPoints()
 		{
-			CrossfireGame game = NewPlayer(GameHost.NewDataFolder());
+			CrossfireGame game = GameHost.NewPlayer();
 			StartChapter1();
 			GameHost.Frames(60);
 			game.enemy_manager.DestroyAll();
@@ -83,7 +74,7 @@ namespace Crossfire.Tests
 		public void VictoryPointsBuyAnUnlockThatIsSavedButNotADearOne()
 		{
 			string data = GameHost.NewDataFolder();
-			CrossfireGame game = NewPlayer(data);
+			CrossfireGame game = GameHost.NewPlayer(data);
 			game.victory_points = 60;
 			GameHost.Press(KeyCode.DownArrow);
 			GameHost.Press(KeyCode.Return);
@@ -112,7 +103,7 @@ namespace Crossfire.Tests
 		public void AnAchievementCompletedAtARunsEndShowsOnceAndIsKept()
 		{
 			string data = GameHost.NewDataFolder();
-			CrossfireGame game = NewPlayer(data);
+			CrossfireGame game = GameHost.NewPlayer(data);
 			game.achievements.achieve_value[CrossfireAchievements.ACH_GAMES] = 24;
 			StartChapter1();
 			QuitRun();
@@ -137,7 +128,7 @@ namespace Crossfire.Tests
 				others += "TOTAL SCORE\tP" + i.ToString("00") + "\t" + (100000 - i * 4000) + "\t" + i + "\n";
 			}
 			File.WriteAllText(Path.Combine(data, "leaderboards.txt"), others);
-			CrossfireGame game = NewPlayer(data);
+			CrossfireGame game = GameHost.NewPlayer(data);
 			StartChapter1();
 			game.AddScore(1000);
 			QuitRun();

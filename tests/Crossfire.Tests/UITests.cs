@@ -11,7 +11,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void TheItemUnderTheCursorIsDrawnHighlightedAndALockedItemDimmed()
 		{
-			CrossfireGame game = ToMainMenu();
+			CrossfireGame game = GameHost.NewPlayer();
 			Input.HostMouse(640f, 720f - game.menu_rect[2].center.y);
 			GameHost.Frames(5);
 
@@ -33,7 +33,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void APopupGivenADeathTimerGoesAfterThatTime()
 		{
-			CrossfireGame game = ToMainMenu();
+			CrossfireGame game = GameHost.NewPlayer();
 			game.victory_points = 5000;
 			GameHost.Press(KeyCode.DownArrow);
 			GameHost.Press(KeyCode.Return);
@@ -61,7 +61,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void ALayerIsDrawnInAscendingDepthNotInCreationOrder()
 		{
-			CrossfireGame game = ToMainMenu();
+			CrossfireGame game = GameHost.NewPlayer();
 			GameHost.Press(KeyCode.Return);
 			Assert.Equal(GameState.GS_MODE_SELECT, game.game_state);
 
@@ -81,7 +81,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void ChapterSelectDrawsItsItemsShiftedByTheScroll()
 		{
-			CrossfireGame game = ToMainMenu();
+			CrossfireGame game = GameHost.NewPlayer();
 			game.stats[0].high_wave_hyper = 1;	// the dark page opens once a dark wave is played
 			GameHost.Press(KeyCode.Return);
 			GameHost.Press(KeyCode.RightArrow);
@@ -110,7 +110,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void APoolSlotIsReusedFreshAndAFullPoolGivesMinusOne()
 		{
-			CrossfireGame game = ToMainMenu();
+			CrossfireGame game = GameHost.NewPlayer();
 			UIManager layer = game.ui_manager[0];
 			int first = layer.CreateUIElement(Vector2.zero, 1, UIElementType.SMALL_POPUP, "A");
 			layer.ui_element[first].flash = true;
@@ -127,15 +127,6 @@ namespace Crossfire.Tests
 			Assert.Equal(layer.ui_element.Length, made);
 			layer.DestroyType(UIElementType.SMALL_POPUP);
 			Assert.False(layer.TypeExists(UIElementType.SMALL_POPUP));
-		}
-
-		private static CrossfireGame ToMainMenu()
-		{
-			CrossfireGame game = GameHost.Boot();
-			GameHost.Frames(40);
-			GameHost.Type("ace");
-			GameHost.Press(KeyCode.Return);
-			return game;
 		}
 
 		// The characters whose glyph quads are centred inside r (screen pixels, y down), in drawing order.
