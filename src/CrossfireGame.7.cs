@@ -32,6 +32,7 @@ namespace Crossfire {
 						ResetScore();
 					} else {
 						player_manager.RestoreMeter();
+						player_manager.AddUpgradePoints(hyper_mode ? 5 : 3);	// the chapter's first wave is an upgrade wave
 						next_chapter = false;
 						score_chapter = 0;
 					}
@@ -71,6 +72,7 @@ namespace Crossfire {
 					
 					if (super_starter == true && victory_points >= 1000) {
 						victory_points -= 1000;
+						SaveStats();
 						player_manager.player[0].segments_full = 2;
 						tutorial_superfire = true;
 						overlay_victory_pulse = 1f;
@@ -420,6 +422,7 @@ namespace Crossfire {
 							
 							if (hyper_mode == true) {
 								if (UpgradeWave(wave_num) == true) {
+									player_manager.AddUpgradePoints(5);
 									if (auto_upgrade == true) {
 										UpgradeFill(player_manager.player[0]);
 										player_manager.SetHealth(); // ?? bug fix
@@ -427,8 +430,6 @@ namespace Crossfire {
 										ui_manager[1].ui_element[newElement].display_string3 = "SHIP REPAIRED";
 										ui_manager[1].ui_element[newElement].death_timer = 2.5f;
 									} else {
-										player_manager.AddUpgradePoints(5);
-									
 										// Invoke Shop Screen Wind-Up...
 										pause_state = 0;
 										pause_shop = true;
@@ -440,6 +441,7 @@ namespace Crossfire {
 								}
 							} else {
 								if (UpgradeWave(wave_num) == true) {
+									player_manager.AddUpgradePoints(3);
 									if (auto_upgrade == true) {
 										UpgradeFill(player_manager.player[0]);
 										player_manager.SetHealth(); // ?? bug fix
@@ -447,8 +449,6 @@ namespace Crossfire {
 										ui_manager[1].ui_element[newElement].display_string3 = "SHIP REPAIRED";
 										ui_manager[1].ui_element[newElement].death_timer = 2.5f;
 									} else {
-										player_manager.AddUpgradePoints(3);
-									
 										// Invoke Shop Screen Wind-Up...
 										pause_state = 0;
 										pause_shop = true;
