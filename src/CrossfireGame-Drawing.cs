@@ -141,33 +141,7 @@ namespace Crossfire
 
         public void DrawQuadRotated(Vector2 position, Vector2 scale, float rotation, Color color, int tex_index)
         {
-            position.x = position.x - SCREEN_CENTER.x;
-            position.y = position.y - SCREEN_CENTER.y;
-            if (quadIndex >= numTotalQuads)
-                return;
-            float y1 = Mathf.Sin(rotation);
-            float x1 = Mathf.Cos(rotation);
-            int index1 = quadIndex * 4;
-            vertices[index1].x = position.x - x1 * scale.x - y1 * scale.y;
-            vertices[index1 + 1].x = position.x - x1 * scale.x + y1 * scale.y;
-            vertices[index1 + 2].x = position.x + x1 * scale.x + y1 * scale.y;
-            vertices[index1 + 3].x = position.x + x1 * scale.x - y1 * scale.y;
-            vertices[index1].y = -position.y - x1 * scale.y + y1 * scale.x;
-            vertices[index1 + 1].y = -position.y + x1 * scale.y + y1 * scale.x;
-            vertices[index1 + 2].y = -position.y + x1 * scale.y - y1 * scale.x;
-            vertices[index1 + 3].y = -position.y - x1 * scale.y - y1 * scale.x;
-            z_offset += z_offset_inc;
-            vertices[index1].z = vertices[index1 + 1].z = vertices[index1 + 2].z = vertices[index1 + 3].z = z_offset;
-            colors[index1] = colors[index1 + 1] = colors[index1 + 2] = colors[index1 + 3] = color;
-            UVs[index1].x = atlas_left_top[tex_index].x;
-            UVs[index1 + 1].x = atlas_left_top[tex_index].x;
-            UVs[index1 + 2].x = atlas_right_bottom[tex_index].x;
-            UVs[index1 + 3].x = atlas_right_bottom[tex_index].x;
-            UVs[index1 + 2].y = atlas_left_top[tex_index].y;
-            UVs[index1 + 3].y = atlas_right_bottom[tex_index].y;
-            UVs[index1].y = atlas_right_bottom[tex_index].y;
-            UVs[index1 + 1].y = atlas_left_top[tex_index].y;
-            ++quadIndex;
+            DrawQuadUIRotated(position, scale.x, scale.y, rotation, color, color.a, tex_index);
         }
 
         // Mirror about the arena centre line (the shield drawn at the opposite border).
