@@ -83,13 +83,7 @@ namespace Crossfire
         /// </summary>
         public void CreateDotPulse(int tex, Vector2 pos, int count, float spd_min, float spd_max, float friction, Vector2 scale, float grow_min, float grow_max, float hue_min, float hue_max, float sat, float alpha, float decay_min, float decay_max)
         {
-            int n = Count(count);
-            for (int i = 0; i < n; i++)
-            {
-                float a = Random.Range(0f, CrossfireGame.TWO_PI);
-                Spawn(tex, pos, game.AngleToVector(a), Random.Range(spd_min, spd_max), friction, a, 0f, scale,
-                    Vector2.one * Random.Range(grow_min, grow_max), hue_min, hue_max, sat, alpha, Random.Range(decay_min, decay_max));
-            }
+            Radial(tex, pos, count, spd_min, spd_max, friction, scale, Vector2.one, grow_min, grow_max, hue_min, hue_max, false, sat, alpha, decay_min, decay_max);
         }
 
         /// <summary>
@@ -97,14 +91,7 @@ namespace Crossfire
         /// </summary>
         public void CreateRainbowDotPulse(int tex, Vector2 pos, int count, float spd_min, float spd_max, float friction, Vector2 scale, float grow_min, float grow_max, float hue, float sat, float alpha, float decay_min, float decay_max)
         {
-            int n = Count(count);
-            for (int i = 0; i < n; i++)
-            {
-                float a = Random.Range(0f, CrossfireGame.TWO_PI);
-                float h = (hue + Random.Range(-0.15f, 0.15f) + 1f) % 1f;
-                Spawn(tex, pos, game.AngleToVector(a), Random.Range(spd_min, spd_max), friction, a, 0f, scale,
-                    Vector2.one * Random.Range(grow_min, grow_max), h, h, sat, alpha, Random.Range(decay_min, decay_max));
-            }
+            Radial(tex, pos, count, spd_min, spd_max, friction, scale, Vector2.one, grow_min, grow_max, hue, hue, true, sat, alpha, decay_min, decay_max);
         }
 
         /// <summary>
@@ -112,13 +99,7 @@ namespace Crossfire
         /// </summary>
         public void CreatePulseBurst(int tex, Vector2 pos, int count, float spd_min, float spd_max, float friction, Vector2 scale, Vector2 growth, float hue_min, float hue_max, float sat, float alpha, float decay_min, float decay_max)
         {
-            int n = Count(count);
-            for (int i = 0; i < n; i++)
-            {
-                float a = Random.Range(0f, CrossfireGame.TWO_PI);
-                Spawn(tex, pos, game.AngleToVector(a), Random.Range(spd_min, spd_max), friction, a, 0f, scale, growth,
-                    hue_min, hue_max, sat, alpha, Random.Range(decay_min, decay_max));
-            }
+            Radial(tex, pos, count, spd_min, spd_max, friction, scale, growth, 1f, 1f, hue_min, hue_max, false, sat, alpha, decay_min, decay_max);
         }
 
         /// <summary>
@@ -126,13 +107,24 @@ namespace Crossfire
         /// </summary>
         public void CreateRainbowBurst(int tex, Vector2 pos, int count, float spd_min, float spd_max, float friction, Vector2 scale, Vector2 growth, float hue, float sat, float alpha, float decay_min, float decay_max)
         {
+            Radial(tex, pos, count, spd_min, spd_max, friction, scale, growth, 1f, 1f, hue, hue, true, sat, alpha, decay_min, decay_max);
+        }
+
+        // The four radial bursts: growth is growth times a factor picked per particle; rainbow gives each its own hue.
+        private void Radial(int tex, Vector2 pos, int count, float spd_min, float spd_max, float friction, Vector2 scale, Vector2 growth, float grow_min, float grow_max, float hue_min, float hue_max, bool rainbow, float sat, float alpha, float decay_min, float decay_max)
+        {
             int n = Count(count);
             for (int i = 0; i < n; i++)
             {
                 float a = Random.Range(0f, CrossfireGame.TWO_PI);
-                float h = (hue + Random.Range(-0.15f, 0.15f) + 1f) % 1f;
-                Spawn(tex, pos, game.AngleToVector(a), Random.Range(spd_min, spd_max), friction, a, 0f, scale, growth,
-                    h, h, sat, alpha, Random.Range(decay_min, decay_max));
+                float h_min = hue_min;
+                float h_max = hue_max;
+                if (rainbow)
+                {
+                    h_min = h_max = (hue_min + Random.Range(-0.15f, 0.15f) + 1f) % 1f;
+                }
+                Spawn(tex, pos, game.AngleToVector(a), Random.Range(spd_min, spd_max), friction, a, 0f, scale,
+                    growth * Random.Range(grow_min, grow_max), h_min, h_max, sat, alpha, Random.Range(decay_min, decay_max));
             }
         }
 
