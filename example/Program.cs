@@ -71,6 +71,12 @@ public static class Program
 		sb.Append(game.game_state).Append(" sub=").Append(game.sub_state);
 		sb.Append(" wave=").Append(game.wave_num).Append(" score=").Append(game.score_total);
 		sb.Append(" vp=").Append(game.victory_points).Append(" quads=").Append(game.last_quad_count);
+		// The leaderboard screen draws its page and rows itself, not as UI elements.
+		if (game.game_state == GameState.GS_LEADERBOARDS)
+		{
+			sb.Append(" | PAGE ").Append(game.leaderboard_page + 1).Append(": ");
+			sb.Append(game.leaderboard_rows.Length == 0 ? "NO SCORES" : string.Join(", ", game.leaderboard_rows));
+		}
 		for (int layer = 0; layer < 3; layer++)
 		{
 			sb.Append(" | L").Append(layer).Append(':');

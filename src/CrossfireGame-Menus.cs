@@ -642,14 +642,6 @@ namespace Crossfire
 
             achievements.achievement_count= achievements.GetAchievementCount();
 
-            // Apply loaded sound and display settings
-            game_manager.audio_layer_script.volume_fx= (option_sfx==true)? 1.0f : 0.0f;
-            game_manager.audio_layer_script.music_enabled= option_music;
-            QualitySettings.vSyncCount= (option_vsync==true)? 1 : 0;
-            SetGamepadControls(gamepad_control_type);
-            SetKeyboardControls(keyboard_control_type);
-            SetMouseControls(mouse_control_type);
-
             upgrade_screen_unlocked= (stats[0].high_wave > grid_max_columns || stats[1].high_wave > 0
                 || stats[0].high_wave_hyper > 0);
 
@@ -737,6 +729,14 @@ namespace Crossfire
             mouse_control_type= PlayerPrefs.GetInt(p_str+"OPT_TYPE_MOUSE", mouse_control_type);
             gamepad_control_type= PlayerPrefs.GetInt(p_str+"OPT_TYPE_GAMEPAD", gamepad_control_type);
             keyboard_control_type= PlayerPrefs.GetInt(p_str+"OPT_TYPE_KEYBOARD", keyboard_control_type);
+
+            // Apply loaded sound and display settings
+            game_manager.audio_layer_script.volume_fx= (option_sfx==true)? 1.0f : 0.0f;
+            game_manager.audio_layer_script.music_enabled= option_music;
+            QualitySettings.vSyncCount= (option_vsync==true)? 1 : 0;
+            SetGamepadControls(gamepad_control_type);
+            SetKeyboardControls(keyboard_control_type);
+            SetMouseControls(mouse_control_type);
         }
 		// Save settings and personal records
         public void SaveStats()

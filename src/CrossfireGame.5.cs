@@ -269,6 +269,7 @@ namespace Crossfire
 										else {
 											leaderboard_id = 8;
 										}
+										leaderboard_page = 0;
 
 										sub_state = 0;
 									}

@@ -61,8 +61,12 @@ namespace Crossfire.Tests
 			Assert.Equal(GameState.GS_MAIN_MENU, game.game_state);
 			Assert.Equal("BOB", game.profile_name);
 
+			// BOB turns the sound effects off; back on ACE, ACE's own setting is applied
+			game.option_sfx = false;
+			game.game_manager.audio_layer_script.volume_fx = 0f;
 			PickSlot(0, 5);
 			Assert.Equal("ACE", game.profile_name);
+			Assert.Equal(1f, game.game_manager.audio_layer_script.volume_fx);
 			game = GameHost.Boot(data);
 			Assert.Equal(0, game.profile_current);
 			GameHost.Frames(40);

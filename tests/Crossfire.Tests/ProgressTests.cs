@@ -145,6 +145,16 @@ namespace Crossfire.Tests
 			GameHost.Press(KeyCode.UpArrow);
 			GameHost.Press(KeyCode.Return);
 			Assert.Equal("11. P10 - 60,000", game.leaderboard_rows[0]);
+
+			// BACK to chapter select and in again: the board opens on its first page
+			GameHost.Press(KeyCode.DownArrow);
+			GameHost.Press(KeyCode.DownArrow);
+			GameHost.Press(KeyCode.Return);
+			GameHost.Press(KeyCode.DownArrow);
+			GameHost.Press(KeyCode.Return);
+			Assert.Equal("1. P00 - 100,000", game.leaderboard_rows[0]);
+			GameHost.Press(KeyCode.UpArrow);
+			GameHost.Press(KeyCode.UpArrow);
 			GameHost.Press(KeyCode.UpArrow);
 			GameHost.Press(KeyCode.Return);
 			Assert.Equal(1, game.leaderboard_filter);
