@@ -71,6 +71,8 @@ public static class Program
 		sb.Append(game.game_state).Append(" sub=").Append(game.sub_state);
 		sb.Append(" wave=").Append(game.wave_num).Append(" score=").Append(game.score_total);
 		sb.Append(" vp=").Append(game.victory_points).Append(" quads=").Append(game.last_quad_count);
+		Vector3 view = Camera.main.transform.position;
+		sb.Append(" view=").Append(view.x.ToString("F1")).Append(',').Append(view.y.ToString("F1"));
 		// The leaderboard screen draws its page and rows itself, not as UI elements.
 		if (game.game_state == GameState.GS_LEADERBOARDS)
 		{

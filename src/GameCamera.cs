@@ -63,6 +63,10 @@ namespace Crossfire
                 shake_offset = Vector2.zero;
             }
             position = target + shake_offset;
+
+            // The view follows: the mesh is drawn around SCREEN_CENTER, y up
+            Transform view = Camera.main.transform;
+            view.position = new Vector3(position.x - CrossfireGame.SCREEN_CENTER.x, CrossfireGame.SCREEN_CENTER.y - position.y, view.position.z);
         }
 
         /// <summary>

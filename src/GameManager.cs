@@ -26,6 +26,7 @@ namespace Crossfire
 			render_layer.material = new Material("atlas");
 			render_layer.InitRenderLayer(3000);
 			game.render_layer = render_layer;
+			new GameObject("Main Camera").AddComponent<Camera>();
 
 			game.ui_manager = new UIManager[3];
 			for (int i = 0; i < 3; i++)

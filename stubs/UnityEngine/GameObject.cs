@@ -8,6 +8,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		List<Component> components = new List<Component>();
+		public readonly Transform transform = new Transform();
 
 		public GameObject()
 		{

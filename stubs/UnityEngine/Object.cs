@@ -1,5 +1,6 @@
-// Stand-in for Unity 4's object model (UnityEngine.Object, Component, Behaviour, MonoBehaviour): no engine runs here,
-// so FrameLoop calls the MonoBehaviour messages (Awake, Start, Update, LateUpdate) by reflection, as Unity would.
+// Stand-in for Unity 4's object model (UnityEngine.Object, Component, Transform, Behaviour, MonoBehaviour): no engine
+// runs here, so FrameLoop calls the MonoBehaviour messages (Awake, Start, Update, LateUpdate) by reflection, as Unity
+// would.
 using System;
 
 namespace UnityEngine
@@ -14,9 +15,16 @@ namespace UnityEngine
 		public GameObject gameObject;
 
 		public Renderer renderer { get { return (Renderer)gameObject.GetComponent(typeof(Renderer)); } }
+		public Transform transform { get { return gameObject.transform; } }
 
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
+	}
+
+	// Where a GameObject stands; nothing here moves it but the game's own code.
+	public class Transform : Component
+	{
+		public Vector3 position;
 	}
 
 	public class Behaviour : Component

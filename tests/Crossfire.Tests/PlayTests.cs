@@ -215,6 +215,31 @@ namespace Crossfire.Tests
 		}
 
 		[Fact]
+		public void AHitShakesTheMainCameraOffTheCentreUntilTheShakeFades()
+		{
+			CrossfireGame game = StartWave();
+			Player ship = game.player_manager.player[0];
+			Clear(game);
+			while (ship.damage_flash > 0f)
+			{
+				GameHost.Frames(1);
+			}
+			Assert.Equal(Vector3.zero, Camera.main.transform.position);
+
+			int health = ship.health;
+			game.projectile_manager.CreateEnemyProjectile(ship.position + Vector2.up * -40f, CrossfireGame.PI, false, 4f, 0f, 0f, 1f, 0f);
+			for (int i = 0; i < 60 && ship.health == health; i++)
+			{
+				GameHost.Frames(1);
+			}
+			GameHost.Frames(1);
+			Vector3 view = Camera.main.transform.position;
+			Assert.True(view.x != 0f || view.y != 0f);
+			GameHost.Frames(60);
+			Assert.Equal(Vector3.zero, Camera.main.transform.position);
+		}
+
+		[Fact]
 		public void AWarperLeapsOnlyToFreeCellsAndADeadMegasCellsAreFreedForReuse()
 		{
 			CrossfireGame game = StartWave();
