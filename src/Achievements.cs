@@ -101,7 +101,6 @@ namespace Crossfire
 			}
 
 			achieve_complete[id] = true;
-			achievement_count = GetAchievementCount();
 			achieve_popup[id] = true;
 		}
 

@@ -67,7 +67,10 @@ namespace Crossfire
         public Random random;
         public bool[] alternating;
         public int bloom_settings;
-        public bool trial_mode, new_game_plus, score_attack, half_speed;
+        public bool trial_mode;
+        public bool new_game_plus;
+        public bool score_attack;
+        public bool half_speed;
         public float menu_camera_offset;
         public float achieve_timer;
 

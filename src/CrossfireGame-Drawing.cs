@@ -8,12 +8,21 @@ namespace Crossfire
     {
         public struct AtlasCoordinates
         {
-            public int left, top, width, height;
+            public int left;
+            public int top;
+            public int width;
+            public int height;
         }
 
         public struct CharInfo
         {
-            public int x, y, width, height, xoffset, yoffset, xadvance;
+            public int x;
+            public int y;
+            public int width;
+            public int height;
+            public int xoffset;
+            public int yoffset;
+            public int xadvance;
         }
 
         public const int NUM_ATLAS_SLOTS = 79;
@@ -56,11 +65,19 @@ namespace Crossfire
         public float border_fade = 1f;
 
         public int old_color;
-        public float bg_hue, bg_hue_hi, bg_saturation, bg_saturation_hi, bg_value;
+        public float bg_hue;
+        public float bg_hue_hi;
+        public float bg_saturation;
+        public float bg_saturation_hi;
+        public float bg_value;
         public bool brighten;
-        public Color C_ui_backdrop0, C_ui_backdrop1, C_ui_backdrop2;
-        public Color C_ui_outline1, C_ui_outline2;
-        public Color C_ui_highlight1, C_ui_highlight2;
+        public Color C_ui_backdrop0;
+        public Color C_ui_backdrop1;
+        public Color C_ui_backdrop2;
+        public Color C_ui_outline1;
+        public Color C_ui_outline2;
+        public Color C_ui_highlight1;
+        public Color C_ui_highlight2;
 
         public Vector2[] star_pos = new Vector2[512];
         public float[] star_speed = new float[512];

@@ -23,9 +23,21 @@ namespace Crossfire
         public int gamepad_control_type;
 
         // Bindings: mouse buttons by index (-1 = none), keys and gamepad buttons by KeyCode
-        public int input_mouse_fire, input_mouse_super, input_mouse_warp;
-        public KeyCode input_kb_fire, input_kb_fire_alt, input_kb_super, input_kb_super_alt, input_kb_warp, input_kb_warp_alt;
-        public KeyCode input_gp_fire, input_gp_fire_alt, input_gp_super, input_gp_super_alt, input_gp_warp, input_gp_warp_alt;
+        public int input_mouse_fire;
+        public int input_mouse_super;
+        public int input_mouse_warp;
+        public KeyCode input_kb_fire;
+        public KeyCode input_kb_fire_alt;
+        public KeyCode input_kb_super;
+        public KeyCode input_kb_super_alt;
+        public KeyCode input_kb_warp;
+        public KeyCode input_kb_warp_alt;
+        public KeyCode input_gp_fire;
+        public KeyCode input_gp_fire_alt;
+        public KeyCode input_gp_super;
+        public KeyCode input_gp_super_alt;
+        public KeyCode input_gp_warp;
+        public KeyCode input_gp_warp_alt;
 
         // Per scheme: fire, super, warp. Types 4 and 5 auto-fire, so they bind no fire button.
         static int[] mouse_schemes = { 0, 2, 1,  0, 1, 2,  1, 2, 0,  1, 0, 2,  -1, 0, 1,  -1, 1, 0 };

@@ -73,12 +73,6 @@ namespace Crossfire
 			{
 				if (chapter_score > stats[mode].high_score) stats[mode].high_score = chapter_score;
 				if (score_total > high_score_normal) high_score_normal = score_total;
-
-				// With the dark chapters unlocked, a chapter beaten opens its dark twin
-				if (completed && unlocks.unlock_complete[0] && stats[mode].high_wave_hyper < start_waves[mode])
-				{
-					stats[mode].high_wave_hyper = start_waves[mode];
-				}
 			}
 			CompositeScoresUpdate();
 		}
@@ -99,33 +93,31 @@ namespace Crossfire
 			achievements.AchieveMax(CrossfireAchievements.ACH_LIFETIME_SCORE, achievements.achieve_value[CrossfireAchievements.ACH_LIFETIME_SCORE] + score_total);
 		}
 
-		// Boards 0-7 normal, 8-15 dark: total, all chapters combined, then chapters 1-5 and the epilogue
+		// The boards the leaderboard screen shows: 0 and 1 normal, 8 and 9 dark; the best run, then all chapters combined
 		public string LeaderboardName(int id)
 		{
-			int b = id % 8;
-			string name = (b == 0) ? "TOTAL SCORE" : (b == 1) ? "ALL CHAPTERS" : (b == 7) ? "EPILOGUE" : "CHAPTER " + (b - 1);
+			string name = (id % 8 == 0) ? "TOTAL SCORE" : "ALL CHAPTERS";
 			return (id < 8) ? name : "DARK " + name;
 		}
 
 		private long LeaderboardBest(int id)
 		{
 			bool dark = id >= 8;
-			int b = id % 8;
-			if (b == 0) return dark ? high_score_dark : high_score_normal;
-			if (b == 1) return dark ? score_comp_dark : score_comp_normal;
-			return dark ? stats[b - 2].high_score_hyper : stats[b - 2].high_score;
+			if (id % 8 == 0) return dark ? high_score_dark : high_score_normal;
+			return dark ? score_comp_dark : score_comp_normal;
 		}
 
 		// Report this profile's bests to the score service
 		public void UpdateAllLeaderboards()
 		{
 			Social.localUser.SetUserName(profile_name);
-			for (int i = 0; i < 16; i++)
+			int[] boards = { 0, 1, 8, 9 };
+			for (int i = 0; i < boards.Length; i++)
 			{
-				long best = LeaderboardBest(i);
+				long best = LeaderboardBest(boards[i]);
 				if (best > 0)
 				{
-					Social.ReportScore(best, LeaderboardName(i), null);
+					Social.ReportScore(best, LeaderboardName(boards[i]), null);
 				}
 			}
 		}

@@ -6,17 +6,41 @@ namespace Crossfire
 	public partial class CrossfireGame
 	{
 		// Half-extents of the button backdrops and hit boxes (set in InitializeGlobals, except the icon).
-		public Vector2 button_large, button_small, button_mini, button_wave, button_mode, button_upgrade;
+		public Vector2 button_large;
+		public Vector2 button_small;
+		public Vector2 button_mini;
+		public Vector2 button_wave;
+		public Vector2 button_mode;
+		public Vector2 button_upgrade;
 		public Vector2 button_icon = new Vector2(120f, 36f);
 
 		private static float[] US_CELL_OFFSETS = new float[5] {-4.5f, -3f, -1f, 1f, 3f};
 		private static string[] LEADERBOARD_FILTERS = new string[3] {"GLOBAL", "AROUND YOU", "FRIENDS"};
 
-		public Rect RectButtonIcon(Vector2 center) { return RectButtonHalf(center, button_icon); }
-		public Rect RectButtonMini(Vector2 center) { return RectButtonHalf(center, button_mini); }
-		public Rect RectButtonMode(Vector2 center) { return RectButtonHalf(center, button_mode); }
-		public Rect RectButtonWave(Vector2 center) { return RectButtonHalf(center, button_wave); }
-		public Rect RectButtonUpgrade(Vector2 center) { return RectButtonHalf(center, button_upgrade); }
+		public Rect RectButtonIcon(Vector2 center)
+		{
+			return RectButtonHalf(center, button_icon);
+		}
+
+		public Rect RectButtonMini(Vector2 center)
+		{
+			return RectButtonHalf(center, button_mini);
+		}
+
+		public Rect RectButtonMode(Vector2 center)
+		{
+			return RectButtonHalf(center, button_mode);
+		}
+
+		public Rect RectButtonWave(Vector2 center)
+		{
+			return RectButtonHalf(center, button_wave);
+		}
+
+		public Rect RectButtonUpgrade(Vector2 center)
+		{
+			return RectButtonHalf(center, button_upgrade);
+		}
 
 		private Rect RectButtonHalf(Vector2 center, Vector2 half)
 		{
@@ -26,9 +50,20 @@ namespace Crossfire
 							(half.y + 2.0f) * 2.0f);
 		}
 
-		public void DrawUIBack() { DrawUILayer(0); }
-		public void DrawUIFront() { DrawUILayer(1); }
-		public void DrawUITop() { DrawUILayer(2); }
+		public void DrawUIBack()
+		{
+			DrawUILayer(0);
+		}
+
+		public void DrawUIFront()
+		{
+			DrawUILayer(1);
+		}
+
+		public void DrawUITop()
+		{
+			DrawUILayer(2);
+		}
 
 		private void DrawUILayer(int layer)
 		{

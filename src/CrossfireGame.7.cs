@@ -72,7 +72,6 @@ namespace Crossfire {
 					
 					if (super_starter == true && victory_points >= 1000) {
 						victory_points -= 1000;
-						SaveStats();
 						player_manager.player[0].segments_full = 2;
 						tutorial_superfire = true;
 						overlay_victory_pulse = 1f;

@@ -34,17 +34,7 @@ namespace Crossfire
 
 		public void Create (Vector2 pos, Vector2 dir, float spd, float dcy,float frc, float rot, float rot_spd, Vector2 scl, Vector2 grw, Color clr, float a, int tx)
 		{
-			// Update recolours from hue_min/hue_max/saturation, so give it the hue and saturation of clr.
-			float max = Mathf.Max(clr.r, Mathf.Max(clr.g, clr.b));
-			float d = max - Mathf.Min(clr.r, Mathf.Min(clr.g, clr.b));
-			float hue = 0f;
-			if (d > 0f) {
-				if (max == clr.r) hue = (clr.g - clr.b) / d / 6f;
-				else if (max == clr.g) hue = ((clr.b - clr.r) / d + 2f) / 6f;
-				else hue = ((clr.r - clr.g) / d + 4f) / 6f;
-			}
-			CreatePulse(pos, dir, spd, dcy, frc, rot, rot_spd, scl, grw, hue, hue, max > 0f ? d / max : 0f, a, tx);
-			color = clr;
+			
 		}
 		
 		public void CreatePulse (Vector2 pos, Vector2 dir, float spd, float dcy,float frc, float rot, float rot_spd, Vector2 scl, Vector2 grw, float ch_min, float ch_max, float cs, float a, int tx)

@@ -24,7 +24,6 @@ namespace Crossfire
 		public float death_timer;
 		public float alpha;
 		public float anim_state;
-		public float anim_state2;
 		public float anim_state3;
 		public float anim_state4;
 
@@ -46,7 +45,6 @@ namespace Crossfire
 			death_timer = 0f;
 			alpha = 0f;
 			anim_state = 0f;
-			anim_state2 = 0f;
 			anim_state3 = 0f;
 			anim_state4 = 0f;
 		}

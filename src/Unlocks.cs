@@ -42,13 +42,10 @@ namespace Crossfire
 			switch (i)
 			{
 				case 0:
-					// Dark chapter 1, and the dark twin of every chapter already beaten
-					for (int m = 0; m < 6; m++)
+					// Dark chapter 1
+					if (game.stats[0].high_wave_hyper < game.start_waves[0])
 					{
-						if ((m == 0 || game.achievements.normal_defeated[m]) && game.stats[m].high_wave_hyper < game.start_waves[m])
-						{
-							game.stats[m].high_wave_hyper = game.start_waves[m];
-						}
+						game.stats[0].high_wave_hyper = game.start_waves[0];
 					}
 					break;
 				case 7:

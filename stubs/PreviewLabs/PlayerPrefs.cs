@@ -59,12 +59,6 @@ namespace PreviewLabs
 			types[key] = type;
 		}
 
-		public static bool HasKey(string key)
-		{
-			Load();
-			return values.ContainsKey(key);
-		}
-
 		public static int GetInt(string key, int default_value)
 		{
 			string v = Get(key, 'i');
@@ -75,12 +69,6 @@ namespace PreviewLabs
 		{
 			string v = Get(key, 'l');
 			return v == null ? default_value : long.Parse(v, CultureInfo.InvariantCulture);
-		}
-
-		public static float GetFloat(string key, float default_value)
-		{
-			string v = Get(key, 'f');
-			return v == null ? default_value : float.Parse(v, CultureInfo.InvariantCulture);
 		}
 
 		public static bool GetBool(string key, bool default_value)
@@ -97,16 +85,8 @@ namespace PreviewLabs
 
 		public static void SetInt(string key, int value) { Set(key, 'i', value.ToString(CultureInfo.InvariantCulture)); }
 		public static void SetLong(string key, long value) { Set(key, 'l', value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static void SetBool(string key, bool value) { Set(key, 'b', value ? "1" : "0"); }
 		public static void SetString(string key, string value) { Set(key, 's', value); }
-
-		public static void DeleteKey(string key)
-		{
-			Load();
-			values.Remove(key);
-			types.Remove(key);
-		}
 
 		public static void DeleteAll()
 		{

@@ -94,8 +94,6 @@ namespace UnityEngine.SocialPlatforms
 		public long value;
 		public DateTime date;
 		public int rank;
-
-		public string formattedValue { get { return value.ToString("#,0", CultureInfo.InvariantCulture); } }
 	}
 
 	public class Leaderboard
@@ -114,11 +112,15 @@ namespace UnityEngine.SocialPlatforms
 			foreach (Score s in Social.ReadScores())
 			{
 				if (s.leaderboardID != id) continue;
-				int k = best.FindIndex(delegate(Score b) { return b.userID == s.userID; });
+				int k = -1;
+				for (int i = 0; i < best.Count; i++)
+				{
+					if (best[i].userID == s.userID) k = i;
+				}
 				if (k < 0) best.Add(s);
 				else if (s.value > best[k].value) best[k] = s;
 			}
-			best.Sort(delegate(Score a, Score b) { return a.value != b.value ? b.value.CompareTo(a.value) : a.date.CompareTo(b.date); });
+			best.Sort(CompareRanks);
 
 			localUserScore = null;
 			for (int i = 0; i < best.Count; i++)
@@ -135,6 +137,13 @@ namespace UnityEngine.SocialPlatforms
 			scores = page.ToArray();
 			maxRange = (uint)best.Count;
 			if (callback != null) callback(true);
+		}
+
+		// Higher scores first; on a tie, the earlier one
+		static int CompareRanks(Score a, Score b)
+		{
+			if (a.value != b.value) return b.value.CompareTo(a.value);
+			return a.date.CompareTo(b.date);
 		}
 	}
 }

@@ -20,8 +20,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool isPlaying { get { return true; } }
-
 		public static void Quit()
 		{
 			quit_requested = true;

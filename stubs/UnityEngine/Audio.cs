@@ -22,11 +22,6 @@ namespace UnityEngine
 			clip.frequency = frequency;
 			return clip;
 		}
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-		{
-			return Create(name, lengthSamples, channels, frequency, false, stream);
-		}
 	}
 
 	public class AudioSource : Behaviour
@@ -38,8 +33,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pan;
 		public bool loop;
-		public AudioClip last_one_shot;
-		public float last_one_shot_volume;
 
 		float pitch_value = 1f;
 		float position;
@@ -90,14 +83,7 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip one_shot, float volumeScale)
 		{
-			last_one_shot = one_shot;
-			last_one_shot_volume = volumeScale * volume;
 			one_shot_count++;
-		}
-
-		public void PlayOneShot(AudioClip one_shot)
-		{
-			PlayOneShot(one_shot, 1f);
 		}
 
 		void Sync()
@@ -126,6 +112,5 @@ namespace UnityEngine
 	public class AudioLowPassFilter : Behaviour
 	{
 		public float cutoffFrequency = 5000f;
-		public float lowpassResonaceQ = 1f;
 	}
 }

@@ -10,11 +10,5 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Console.Error.WriteLine("log: " + message);
-		}
-
-		public static void LogWarning(object message)
-		{
-			Console.Error.WriteLine("warning: " + message);
-		}
-	}
+		}	}
 }

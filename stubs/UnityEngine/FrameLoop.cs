@@ -10,8 +10,6 @@ namespace UnityEngine
 	{
 		static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 
-		public static bool Running { get { return !Application.quit_requested; } }
-
 		public static void Register(MonoBehaviour mb)
 		{
 			behaviours.Add(mb);
@@ -38,7 +36,6 @@ namespace UnityEngine
 			if (Application.quit_requested) return false;
 			Input.BeginFrame();
 			Time.time += Time.deltaTime;
-			Time.frameCount++;
 			List<MonoBehaviour> live = new List<MonoBehaviour>(behaviours);
 			foreach (MonoBehaviour mb in live)
 			{
@@ -74,7 +71,6 @@ namespace UnityEngine
 			behaviours.Clear();
 			Input.Reset();
 			Time.time = 0f;
-			Time.frameCount = 0;
 			Application.quit_requested = false;
 			PreviewLabs.PlayerPrefs.Forget();
 		}

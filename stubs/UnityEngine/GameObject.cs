@@ -10,10 +10,6 @@ namespace UnityEngine
 		List<Component> components = new List<Component>();
 		public readonly Transform transform = new Transform();
 
-		public GameObject()
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -58,11 +54,5 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(c)) return c;
 			}
 			return null;
-		}
-
-		public T GetComponent<T>() where T : Component
-		{
-			return (T)GetComponent(typeof(T));
-		}
-	}
+		}	}
 }

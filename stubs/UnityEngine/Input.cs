@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static string inputString { get { return frame_text; } }
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static bool anyKeyDown { get { return pressed.Count > 0; } }
-		public static bool anyKey { get { return held.Count > 0; } }
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
@@ -29,7 +28,6 @@ namespace UnityEngine
 		{
 			if (axis == "Horizontal") return Pair(KeyCode.RightArrow, KeyCode.D) - Pair(KeyCode.LeftArrow, KeyCode.A);
 			if (axis == "Vertical") return Pair(KeyCode.UpArrow, KeyCode.W) - Pair(KeyCode.DownArrow, KeyCode.S);
-			if (axis == "Mouse X") return mouse_delta.x * 0.1f;
 			if (axis == "Mouse Y") return mouse_delta.y * 0.1f;
 			return 0f;
 		}

@@ -7,10 +7,6 @@ namespace UnityEngine
 	{
 		public int renderQueue = 2000;
 
-		public Material()
-		{
-		}
-
 		public Material(string name)
 		{
 			this.name = name;
@@ -28,7 +24,6 @@ namespace UnityEngine
 		public Vector2[] uv { get { return (Vector2[])mesh_uv.Clone(); } set { mesh_uv = (Vector2[])value.Clone(); } }
 		public Color[] colors { get { return (Color[])mesh_colors.Clone(); } set { mesh_colors = (Color[])value.Clone(); } }
 		public int[] triangles { get { return (int[])mesh_triangles.Clone(); } set { mesh_triangles = (int[])value.Clone(); } }
-		public int vertexCount { get { return mesh_vertices.Length; } }
 	}
 
 	public class MeshFilter : Component
@@ -49,7 +44,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public Material material;
-		public bool enabled = true;
 	}
 
 	public class MeshRenderer : Renderer

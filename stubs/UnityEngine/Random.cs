@@ -18,11 +18,5 @@ namespace UnityEngine
 		{
 			if (max <= min) return min;
 			return generator.Next(min, max);
-		}
-
-		public static int seed
-		{
-			set { generator = new System.Random(value); }
-		}
-	}
+		}	}
 }

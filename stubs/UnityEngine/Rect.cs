@@ -20,18 +20,9 @@ namespace UnityEngine
 		public float xMax { get { return Mathf.Max(x, x + width); } }
 		public float yMin { get { return Mathf.Min(y, y + height); } }
 		public float yMax { get { return Mathf.Max(y, y + height); } }
-		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
 
 		public bool Contains(Vector2 point)
 		{
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			return Contains(new Vector2(point.x, point.y));
-		}
-
-		public override string ToString() { return "(x:" + x + ", y:" + y + ", width:" + width + ", height:" + height + ")"; }
-	}
+		}	}
 }

@@ -5,13 +5,5 @@ namespace UnityEngine
 	{
 		public static int width = 1280;
 		public static int height = 720;
-		public static bool fullScreen;
-
-		public static void SetResolution(int w, int h, bool full)
-		{
-			width = w;
-			height = h;
-			fullScreen = full;
-		}
 	}
 }

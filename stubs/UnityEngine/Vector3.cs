@@ -1,6 +1,4 @@
-// Stand-in for Unity 4's UnityEngine.Vector3 (the engine is not rebuilt here): real 3D vector maths.
-using System;
-
+// Stand-in for Unity 4's UnityEngine.Vector3 (the engine is not rebuilt here): a 3D vector.
 namespace UnityEngine
 {
 	public struct Vector3
@@ -16,23 +14,6 @@ namespace UnityEngine
 			this.z = z;
 		}
 
-		public Vector3(float x, float y)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = 0f;
-		}
-
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
-		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
-
-		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
-
-		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
-		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-		public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-
-		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")"; }
 	}
 }

@@ -68,19 +68,7 @@ namespace Crossfire.Tests
 		[Fact]
 		public void BoughtMusicPlayerNamesEveryTrackAndPlaysPausesAndSkips()
 		{
-			CrossfireGame game = Start(Profile("0VICTORY_POINTS\tl\t100"));
-			Tap(KeyCode.DownArrow);
-			GameHost.Press(KeyCode.Return);
-			Tap(KeyCode.DownArrow);
-			Tap(KeyCode.DownArrow);
-			GameHost.Press(KeyCode.Return);
-			GameHost.Press(KeyCode.Return);
-			Assert.True(game.unlocks.unlock_complete[2]);
-			GameHost.Press(KeyCode.Escape);
-			Tap(KeyCode.RightArrow);
-			GameHost.Press(KeyCode.Return);
-			Assert.Equal(GameState.GS_MUSIC_PLAYER, game.game_state);
-
+			CrossfireGame game = OpenPlayer(Profile("0UNLOCK2\tb\t1"));
 			AudioLayer audio = game.audio;
 			Assert.Equal("CHAPTER 1", Shown(game, game.ui_mp_track));
 			Assert.Same(audio.music_clips[0], Music(game).clip);

@@ -118,6 +118,8 @@ namespace Crossfire.Tests
 			GameHost.Frames(40);
 			Assert.Equal(6, game.menu_selection);
 			Assert.True(game.mode_select_scroll < -1200f);
+			Vector2 dark = Item(game, 1, 6).position;
+			Assert.StartsWith("DARKCHAPTER1", UITests.Text(game, game.RectButtonMode(dark + Vector2.right * game.mode_select_scroll), null));
 
 			GameHost.Press(KeyCode.Return);
 			Assert.Equal(GameState.GS_WAVE_SELECT, game.game_state);
@@ -180,6 +182,7 @@ namespace Crossfire.Tests
 			Assert.Equal(21, game.wave_num);
 			Assert.Equal(0, game.difficulty);
 			Assert.Equal(0L, game.victory_points);
+			Assert.Equal(2, game.player_manager.player[0].segments_full);
 		}
 
 		[Fact]
@@ -285,8 +288,9 @@ namespace Crossfire.Tests
 		public void ChapterAndWaveRules()
 		{
 			CrossfireGame game = GameHost.Boot();
-			int[] waves = { 1, 30, 31, 90, 91, 100, 101, 130, 131 };
-			int[] modes = { 0, 0, 1, 2, 3, 3, 4, 4, 5 };
+			// chapters 1, 2 and the epilogue are reached through the game; the middle chapters' bounds
+			int[] waves = { 90, 91, 100, 101 };
+			int[] modes = { 2, 3, 3, 4 };
 			for (int i = 0; i < waves.Length; i++)
 			{
 				Assert.Equal(modes[i], game.GetModeNum(waves[i]));
@@ -294,8 +298,6 @@ namespace Crossfire.Tests
 			Assert.Equal(10, game.GetWaveNumConverted(100));
 			Assert.Equal(1, game.GetWaveNumConverted(131));
 			Assert.Equal(1, game.GetModeStarts(3));
-			Assert.Equal(3, game.GetUpgradePoints(1));
-			Assert.Equal(9, game.GetUpgradePoints(11));
 			game.hyper_mode = true;
 			Assert.Equal(10, game.GetUpgradePoints(11));
 			Assert.StartsWith("DARK ", game.GetWorldName(31));

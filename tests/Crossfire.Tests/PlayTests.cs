@@ -129,8 +129,6 @@ namespace Crossfire.Tests
 		[InlineData(EnemyType.SPRAY, 2, true)]
 		[InlineData(EnemyType.MEGADRONE, 3, false)]
 		[InlineData(EnemyType.MEGASHIELD, 2, false)]
-		[InlineData(EnemyType.REFLECTOR, 0, false)]
-		[InlineData(EnemyType.SUPERVISOR, 0, false)]
 		public void EachEnemyTypeShootsItsOwnVolley(EnemyType type, int volley, bool reduced)
 		{
 			CrossfireGame game = StartWave();

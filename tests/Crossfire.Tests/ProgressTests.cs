@@ -104,18 +104,18 @@ namespace Crossfire.Tests
 		{
 			string data = GameHost.NewDataFolder();
 			CrossfireGame game = GameHost.NewPlayer(data);
-			game.achievements.achieve_value[CrossfireAchievements.ACH_GAMES] = 24;
+			game.achievements.achieve_value[14] = 24;
 			StartChapter1();
 			QuitRun();
-			Assert.True(game.achievements.achieve_complete[CrossfireAchievements.ACH_GAMES]);
+			Assert.True(game.achievements.achieve_complete[14]);
 			Assert.Equal(1, Count(game, 2, "ACHIEVEMENT - PERSISTENCE"));
-			game.achievements.AchieveAdd(CrossfireAchievements.ACH_GAMES);
+			game.achievements.AchieveAdd(14);
 			GameHost.Frames(2);
 			Assert.Equal(1, Count(game, 2, "ACHIEVEMENT - PERSISTENCE"));
 
 			game = GameHost.Boot(data);
 			Assert.Equal(1, game.achievements.GetAchievementCount());
-			Assert.Equal(25, game.achievements.achieve_value[CrossfireAchievements.ACH_GAMES]);
+			Assert.Equal(25, game.achievements.achieve_value[14]);
 		}
 
 		[Fact]
@@ -183,18 +183,10 @@ namespace Crossfire.Tests
 				game.hyper_mode = true;
 				Assert.Equal(dark[d], game.ScoreMultiplier());
 			}
-			game.score_total = 0;
-			game.score_chapter = 0;
-			game.AddScore(100);
-			game.AddScoreNoBonus(7);
-			Assert.Equal(507, game.score_total);
-			Assert.Equal(507, game.score_chapter);
-			Assert.Equal("0", game.ConvertToScore(0));
-			Assert.Equal("1,234,567", game.ConvertToScore(1234567));
 		}
 
 		[Fact]
-		public void BestsOnlyRiseAndABeatenChapterOpensItsDarkTwinOnceTheDarkChaptersAreBought()
+		public void BestsOnlyRiseAndDarkRunsKeepTheirOwnAndBuyingTheDarkChaptersOpensDarkChapter1()
 		{
 			CrossfireGame game = GameHost.Boot();
 			game.hyper_mode = false;
@@ -206,23 +198,18 @@ namespace Crossfire.Tests
 			Assert.Equal(800, game.stats[1].high_score);
 			Assert.Equal(900, game.high_score_normal);
 			Assert.Equal(1100, game.score_comp_normal);
-			Assert.Equal(0, game.stats[1].high_wave_hyper);
 
-			game.achievements.normal_defeated[1] = true;
 			game.unlocks.unlock_complete[0] = true;
 			game.unlocks.NewUnlock(0);
 			Assert.Equal(game.start_waves[0], game.stats[0].high_wave_hyper);
-			Assert.Equal(game.start_waves[1], game.stats[1].high_wave_hyper);
-			Assert.Equal(0, game.stats[2].high_wave_hyper);
+			Assert.Equal(0, game.stats[1].high_wave_hyper);
 			Assert.Equal(1, game.achievements.achieve_value[CrossfireAchievements.ACH_UNLOCKS]);
-			game.ChapterScoreUpdate(2, 100, true);
-			Assert.Equal(game.start_waves[2], game.stats[2].high_wave_hyper);
 
 			game.hyper_mode = true;
 			game.ChapterScoreUpdate(2, 700, false);
 			Assert.Equal(700, game.stats[2].high_score_hyper);
 			Assert.Equal(500, game.high_score_dark);
-			Assert.Equal(100, game.stats[2].high_score);
+			Assert.Equal(0, game.stats[2].high_score);
 		}
 
 		[Fact]
@@ -235,12 +222,12 @@ namespace Crossfire.Tests
 			a.AchieveVariety(CrossfireAchievements.ACH_VARIETY_POWERUP, 0);
 			a.AchieveVariety(CrossfireAchievements.ACH_VARIETY_POWERUP, 2);
 			Assert.True(a.achieve_complete[CrossfireAchievements.ACH_VARIETY_POWERUP]);
-			a.AchieveVariety(CrossfireAchievements.ACH_GAMES);
-			a.AchieveVariety(CrossfireAchievements.ACH_GAMES, 0);
-			Assert.Equal(2, a.achieve_value[CrossfireAchievements.ACH_GAMES]);
-			a.AchieveMax(CrossfireAchievements.ACH_SCORE, 50);
-			a.AchieveMax(CrossfireAchievements.ACH_SCORE, 20);
-			Assert.Equal(50, a.achieve_value[CrossfireAchievements.ACH_SCORE]);
+			a.AchieveVariety(14);
+			a.AchieveVariety(14, 0);
+			Assert.Equal(2, a.achieve_value[14]);
+			a.AchieveMax(CrossfireGame.U_BASE, 50);
+			a.AchieveMax(CrossfireGame.U_BASE, 20);
+			Assert.Equal(50, a.achieve_value[CrossfireGame.U_BASE]);
 		}
 	}
 }

@@ -12,7 +12,8 @@ namespace Crossfire.Tests
 		public void TheItemUnderTheCursorIsDrawnHighlightedAndALockedItemDimmed()
 		{
 			CrossfireGame game = GameHost.NewPlayer();
-			Input.HostMouse(640f, 720f - game.menu_rect[2].center.y);
+			Rect r = game.menu_rect[2];
+			Input.HostMouse(640f, 720f - (r.y + r.height / 2f));
 			GameHost.Frames(5);
 
 			List<int> play = new List<int>();
@@ -79,20 +80,6 @@ namespace Crossfire.Tests
 		}
 
 		[Fact]
-		public void ChapterSelectDrawsItsItemsShiftedByTheScroll()
-		{
-			CrossfireGame game = GameHost.NewPlayer();
-			game.stats[0].high_wave_hyper = 1;	// the dark page opens once a dark wave is played
-			GameHost.Press(KeyCode.Return);
-			GameHost.Press(KeyCode.RightArrow);
-			GameHost.Frames(40);
-
-			Assert.InRange(game.mode_select_scroll, -CrossfireGame.MS_PAGE_WIDTH - 10f, -CrossfireGame.MS_PAGE_WIDTH + 10f);
-			Vector2 dark = game.ui_manager[1].ui_element[game.menu_ui[6]].position;
-			Assert.StartsWith("DARKCHAPTER1", Text(game, game.RectButtonMode(dark + Vector2.right * game.mode_select_scroll), null));
-		}
-
-		[Fact]
 		public void TheProfileNameIsDrawnAsItIsTyped()
 		{
 			CrossfireGame game = GameHost.Boot();
@@ -130,7 +117,7 @@ namespace Crossfire.Tests
 		}
 
 		// The characters whose glyph quads are centred inside r (screen pixels, y down), in drawing order.
-		private static string Text(CrossfireGame g, Rect r, List<int> quads)
+		internal static string Text(CrossfireGame g, Rect r, List<int> quads)
 		{
 			Vector3[] v = g.render_layer.mesh.vertices;
 			Vector2[] uv = g.render_layer.mesh.uv;

@@ -316,21 +316,6 @@ namespace Crossfire.Tests
 		}
 
 		[Fact]
-		public void TheSuperfireStartersVictoryPointsAreSavedWhenTheRunStarts()
-		{
-			string data = GameHost.NewDataFolder();
-			CrossfireGame game = GameHost.NewPlayer(data);
-			game.victory_points = 1500;
-			game.SaveStats();
-			Keys(KeyCode.Return, KeyCode.Return, KeyCode.UpArrow, KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.Return);
-			Assert.Equal(2, game.player_manager.player[0].segments_full);
-			Assert.Equal(500, game.victory_points);
-
-			game = GameHost.Boot(data);
-			Assert.Equal(500, game.victory_points);
-		}
-
-		[Fact]
 		public void WavesFillTheGridWithoutOverlapDronesFirstAGeneratorByWave7AndMegasOnFinalWaves()
 		{
 			CrossfireGame game = StartWave1(false);
