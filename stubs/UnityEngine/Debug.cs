@@ -10,5 +10,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Console.Error.WriteLine("log: " + message);
-		}	}
+		}
+	}
 }

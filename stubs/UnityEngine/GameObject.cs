@@ -54,5 +54,6 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(c)) return c;
 			}
 			return null;
-		}	}
+		}
+	}
 }

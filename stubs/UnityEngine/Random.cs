@@ -18,5 +18,6 @@ namespace UnityEngine
 		{
 			if (max <= min) return min;
 			return generator.Next(min, max);
-		}	}
+		}
+	}
 }

@@ -24,5 +24,6 @@ namespace UnityEngine
 		public bool Contains(Vector2 point)
 		{
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}	}
+		}
+	}
 }
