@@ -99,7 +99,7 @@ namespace Crossfire
         public void MaybeTakeScreenshot()
         {
             // Take a screenshot if the T key is pressed.
-            if (Input.GetKey(KeyCode.T))
+            if (Input.GetKeyDown(KeyCode.T))
             {
                 Application.CaptureScreenshot("screenshot_" + Time.time + ".png");
             }

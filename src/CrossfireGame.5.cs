@@ -611,7 +611,7 @@ namespace Crossfire
 					if (state_timer > 0.5f) {
 						// Menu
 						if (UpdateMenuSelectionGrid (WAVE_STARTS + 6, 1)) {
-							HighlightSelection (UNLOCKS_MAX, 1, menu_selection);
+							HighlightSelection (WAVE_STARTS + 6, 1, menu_selection);
 							audio.PlayCueUI (33);
 						}
 

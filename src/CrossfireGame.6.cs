@@ -142,7 +142,7 @@ namespace Crossfire{
                             menu_selection = 5;
                         }
                         if (PressedEnter() || (PressedBack() && profile_name != string.Empty)){
-                            HighlightSelection(7, 2, menu_selection);
+                            HighlightSelection(7, 1, menu_selection);
                             if (menu_selection < 5){
                                 profile_new = menu_selection;
                                 profile_name = profile_names[profile_new];
@@ -258,7 +258,7 @@ namespace Crossfire{
                         }
 
                         if (PressedEnter() || (PressedBack() && !force_profile)){
-                            HighlightSelection(menu_items, 2, menu_selection);
+                            HighlightSelection(menu_items, 1, menu_selection);
                             switch (menu_selection){
                                 // Enter Profile Name
                                 case 0:
@@ -927,7 +927,7 @@ namespace Crossfire{
             ui_manager[1].Update(true);     //LAYER MENU
             ui_manager[2].Update(true);     //LAYER HUD
             BackgroundUpdate();
-            if (!ingame_options){
+            if (!ingame_options && !paused){
                 audio.AdjustMusicFilter(0.0f, (game_state == GameState.GS_ENDING ? hyper_mode : false));
             }            
         }

@@ -730,7 +730,7 @@ namespace Crossfire
                             if (enemy.refire < 5f)
                             {
                                 // Two bars are drawn; a wider outer one and a thinner one inside of it.
-                                size_offset = enemy.refire < 1f ? UnityEngine.Random.Range(0.77f, 0.83f) : 0.4f + (5f - enemy.refire) * 0.3f;
+                                size_offset = enemy.refire < 1f ? UnityEngine.Random.Range(0.77f, 0.83f) : 0.4f + (5f - enemy.refire) * 0.1f;
                                 size_offset = enemy.fire_time > 0.1f ? size_offset : size_offset * ((0.02f + enemy.fire_time) * 8f);
                                 c = HSBColor.ConvertToColor(UnityEngine.Random.Range(0f, 0.08f), 0.9f, 0.9f);
                                 c.a = enemy.alpha;

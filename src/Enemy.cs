@@ -129,6 +129,7 @@ namespace Crossfire {
 			shield = false;
 
 			flipping = false;
+			alternate = true;
 
 			super = false;
 			mega = false;
@@ -767,6 +768,13 @@ namespace Crossfire {
 				if (row > -1 && column > -1)
 				{
 					game.row_manager.row_enemy[row, column] = -1;
+
+					if (mega)
+					{
+						game.row_manager.row_enemy[row + 1, column] = -1;
+						game.row_manager.row_enemy[row + 1, column + 1] = -1;
+						game.row_manager.row_enemy[row, column + 1] = -1;
+					}
 				}
 
 				if (!quick)
@@ -1067,7 +1075,7 @@ namespace Crossfire {
 				MaybeMove();
 			}
 
-			if (alpha > 0.99f)
+			if (alpha > 0.99f && alive)
 			{
 				MaybeFire();
 			}
@@ -1280,7 +1288,7 @@ namespace Crossfire {
 					case EnemyType.MEGASHIELD:
 					{
 						refire = 0.0f;
-						refire2 = Mathf.Max(0, refire2 - (1f * game.row_manager.accelerator * (game.hyper_mode ? 1.5f * 0.80f : 1.0f)));
+						refire2 = Mathf.Max(0, refire2 - (1f * game.row_manager.accelerator * (game.hyper_mode ? 1.5f * 0.80f : 1.0f) * CrossfireGame.FRAMETIME_RATIO));
 
 						if (refire2 <= 0)
 						{

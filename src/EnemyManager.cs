@@ -43,8 +43,6 @@ namespace Crossfire {
 			{
 				if (!enemy[i].alive)
 				{
-					ClearCells(i);
-
 					enemy[i].Create(pos, i, type, row, column);
 
 					num_enemies++;
@@ -54,21 +52,6 @@ namespace Crossfire {
 			}
 
 			return -1;
-		}
-
-		// A dying mega clears only its first cell; drop the others before the slot is reused.
-		public void ClearCells(int e)
-		{
-			for (int r = 0; r < RowManager.ROWS; r++)
-			{
-				for (int c = 0; c < RowManager.COLUMNS; c++)
-				{
-					if (game.row_manager.row_enemy[r, c] == e)
-					{
-						game.row_manager.row_enemy[r, c] = -1;
-					}
-				}
-			}
 		}
 
 		public bool IsGenerator(EnemyType type)

@@ -23,10 +23,12 @@ namespace Crossfire
 
 			GameObject layer_object = new GameObject("RenderLayer");
 			render_layer = layer_object.AddComponent<RenderLayer>();
-			render_layer.material = new Material("atlas");
+			render_layer.material = (Material)Resources.Load("atlas", typeof(Material));
 			render_layer.InitRenderLayer(3000);
 			game.render_layer = render_layer;
-			new GameObject("Main Camera").AddComponent<Camera>();
+			GameObject camera_object = new GameObject("Main Camera");
+			camera_object.tag = "MainCamera";
+			camera_object.AddComponent<Camera>();
 
 			game.ui_manager = new UIManager[3];
 			for (int i = 0; i < 3; i++)

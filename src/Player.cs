@@ -819,8 +819,8 @@ public class Player : EntityBase
                 if(game.rainbow_super) {
                     orb_meter_active = 0.5f + j * 0.05f;
                 }
-                roa += Mathf.PI / 30f;
                 game.projectile_manager.CreateProjectile(position + fire, rotation + roa, ProjectileType.PLAYER_MISSILE, player_num);
+                roa += Mathf.PI / 30f;
             }
             
         }

@@ -228,10 +228,10 @@ namespace Crossfire
             hue_min = hue - spread;
             hue_max = hue + spread;
             saturation = sat * 0.9f; // just to make things a little brighter
+            speed = spd;
 
             Create(pos, rot, p_num, reduced? ProjectileType.ENEMY_REDUCED : ProjectileType.ENEMY_DEFAULT, 0);
             color2 = HSBColor.ConvertToColor(UnityEngine.Random.Range(hue_min, hue_max), 1.0f, 1.0f);
-            speed = spd;
             rot_spd = rotspd;
             // bullets are faster on higher difficulties
             speed *= game.d_enemy_shots[game.difficulty];

@@ -184,7 +184,7 @@ namespace Crossfire {
 			for (int i = 0; i < generators; i++) {
 				int gr = i == 0 ? r0 : r0 + rows - 1;
 				int gc = i == 0 ? 5 : 6;
-				if (plan[gr, gc] == -2 || IsMegaCell(gr, gc)) {
+				if (plan[gr, gc] == -2 || IsMegaCell(gr, gc) || (gr < 2 && plan[2, gc] == (int)EnemyType.MEGASHIELD)) {
 					gc = i * 11;
 				}
 				plan[gr, gc] = (int)EnemyType.SUPERVISOR;

@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		List<Component> components = new List<Component>();
 		public readonly Transform transform = new Transform();
+		public string tag = "Untagged";
 
 		public GameObject(string name)
 		{

@@ -7,7 +7,8 @@ namespace UnityEngine
 	{
 		public int renderQueue = 2000;
 
-		public Material(string name)
+		// Only Resources makes one here: the game loads its material as an asset.
+		internal Material(string name)
 		{
 			this.name = name;
 		}

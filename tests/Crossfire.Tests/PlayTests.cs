@@ -148,6 +148,26 @@ namespace Crossfire.Tests
 		}
 
 		[Fact]
+		public void EnemyBulletsFlyAFifthFasterInTheDarkChapters()
+		{
+			CrossfireGame game = StartWave();
+			Clear(game);
+			game.cheat_inv = true;
+			game.hyper_mode = true;
+			game.enemy_manager.CreateEnemy(EnemyType.DRONE, 2, 5);
+			for (int frames = 0; game.projectile_manager.num_projectiles == 0 && frames < 500; frames++)
+			{
+				GameHost.Frames(1);
+			}
+
+			Assert.Equal(1, game.projectile_manager.num_projectiles);
+			foreach (Projectile p in game.projectile_manager.projectile)
+			{
+				if (p.alive) Assert.Equal(4.5f * game.d_enemy_shots[game.difficulty] * 1.2f, p.speed, 3);
+			}
+		}
+
+		[Fact]
 		public void PowerupsTakenByWarpingThroughThemSlowShieldAndFillTheMeter()
 		{
 			CrossfireGame game = StartWave();
