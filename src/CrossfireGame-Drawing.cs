@@ -30,10 +30,7 @@ namespace Crossfire
         public const int FONT_SLOT = 24;
         public const float ATLAS_SIZE = 1024f;
         public const float FONT_CAP_HEIGHT = 52f;
-        public const float DEGREES_360 = 6.2831855f;
-        public const float DEGREES_180 = 3.1415927f;
         public const float ARENA_BOTTOM = 675f;
-        public const float STRING_OFFSET = 0.45f;
 
         public RenderLayer render_layer;
 
@@ -316,11 +313,9 @@ namespace Crossfire
         private void DrawProjectilesEnemy()
         {
             Projectile projectile;
-            int index = 0;
             for (int p = 0; p < projectile_manager.num_enemy_projectiles; p++)
             {
-                index = projectile_manager.enemy_sorter[p];
-                projectile = projectile_manager.projectile[index];
+                projectile = projectile_manager.projectile[projectile_manager.enemy_sorter[p]];
                 DrawQuadRotated(projectile.position, projectile.scale, projectile.rotation,
                     projectile.color, projectile.texture_index);
             }

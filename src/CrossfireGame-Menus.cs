@@ -427,7 +427,7 @@ namespace Crossfire
             if(paused==false)
             {
                 StarfieldUpdate();
-                pulse=(pulse+FRAMETIME_MINIMUM)%DEGREES_360;
+                pulse=(pulse+FRAMETIME_MINIMUM)%TWO_PI;
                 pulse_out= 0.5f+0.5f*Mathf.Sin(pulse);
             }
         }
@@ -492,7 +492,7 @@ namespace Crossfire
 
                 case 2:// Blue
                     bg_hue=0.580f;
-                    bg_hue_hi=STRING_OFFSET;
+                    bg_hue_hi=0.45f;
                     bg_saturation=1.0f;
                     bg_value=0.9f;
                 break;
@@ -524,7 +524,7 @@ namespace Crossfire
                 brighten=false;
                 bg_saturation=0.0f;
 
-                C_ui_backdrop0= HSBColor.ConvertToColorBrighten(bg_hue, 0.0f, FRAMETIME_MINIMUM, brighten);
+                C_ui_backdrop0= HSBColor.ConvertToColorBrighten(bg_hue, 0.0f, 0.025f, brighten);
                 C_ui_backdrop1= HSBColor.ConvertToColorBrighten(bg_hue, 0.0f, 0.12f, brighten);
                 C_ui_backdrop2= HSBColor.ConvertToColorBrighten(bg_hue, 0.0f, 0.2f, brighten);
 

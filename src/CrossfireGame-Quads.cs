@@ -10,29 +10,29 @@ namespace Crossfire
 			position.y = position.y - SCREEN_CENTER.y;
 			if (quadIndex >= numTotalQuads)
 				return;
-			float y1 = Mathf.Sin(rotation);
-			float x1 = Mathf.Cos(rotation);
+			float sin = Mathf.Sin(rotation);
+			float cos = Mathf.Cos(rotation);
 			color.a = a;
-			int index1 = quadIndex * 4;
-			this.vertices[index1].x = (position.x - x1 * w - y1 * h);
-			this.vertices[index1 + 1].x = (position.x - x1 * w + y1 * h);
-			this.vertices[index1 + 2].x = (position.x + x1 * w + y1 * h);
-			this.vertices[index1 + 3].x = (position.x + x1 * w - y1 * h);
-			this.vertices[index1].y = (-position.y - x1 * h + y1 * w);
-			this.vertices[index1 + 1].y = (-position.y + x1 * h + y1 * w);
-			this.vertices[index1 + 2].y = (-position.y + x1 * h - y1 * w);
-			this.vertices[index1 + 3].y = (-position.y - x1 * h - y1 * w);
+			int vertex = quadIndex * 4;
+			this.vertices[vertex].x = (position.x - cos * w - sin * h);
+			this.vertices[vertex + 1].x = (position.x - cos * w + sin * h);
+			this.vertices[vertex + 2].x = (position.x + cos * w + sin * h);
+			this.vertices[vertex + 3].x = (position.x + cos * w - sin * h);
+			this.vertices[vertex].y = (-position.y - cos * h + sin * w);
+			this.vertices[vertex + 1].y = (-position.y + cos * h + sin * w);
+			this.vertices[vertex + 2].y = (-position.y + cos * h - sin * w);
+			this.vertices[vertex + 3].y = (-position.y - cos * h - sin * w);
 			this.z_offset += this.z_offset_inc;
-			this.vertices[index1].z = this.vertices[index1 + 1].z = this.vertices[index1 + 2].z = this.vertices[index1 + 3].z = this.z_offset;
-			this.colors[index1] = this.colors[index1 + 1] = this.colors[index1 + 2] = this.colors[index1 + 3] = color;
-			this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 2].y = this.atlas_left_top[tex_index].y;
-			this.UVs[index1 + 3].y = this.atlas_right_bottom[tex_index].y;
-			this.UVs[index1].y = this.atlas_right_bottom[tex_index].y;
-			this.UVs[index1 + 1].y = this.atlas_left_top[tex_index].y;
+			this.vertices[vertex].z = this.vertices[vertex + 1].z = this.vertices[vertex + 2].z = this.vertices[vertex + 3].z = this.z_offset;
+			this.colors[vertex] = this.colors[vertex + 1] = this.colors[vertex + 2] = this.colors[vertex + 3] = color;
+			this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 2].y = this.atlas_left_top[tex_index].y;
+			this.UVs[vertex + 3].y = this.atlas_right_bottom[tex_index].y;
+			this.UVs[vertex].y = this.atlas_right_bottom[tex_index].y;
+			this.UVs[vertex + 1].y = this.atlas_left_top[tex_index].y;
 			++this.quadIndex;
 		}
 
@@ -42,29 +42,29 @@ namespace Crossfire
 			position.y = position.y - SCREEN_CENTER.y;
 			if (quadIndex >= numTotalQuads)
 				return;
-			float y1 = Mathf.Sin(rotation);
-			float x1 = Mathf.Cos(rotation);
+			float sin = Mathf.Sin(rotation);
+			float cos = Mathf.Cos(rotation);
 			color.a = a;
-			int index1 = quadIndex * 4;
-			this.vertices[index1].x = (position.x - x1 * w - y1 * h);
-			this.vertices[index1 + 1].x = (position.x - x1 * w + y1 * h);
-			this.vertices[index1 + 2].x = (position.x + x1 * w + y1 * h);
-			this.vertices[index1 + 3].x = (position.x + x1 * w - y1 * h);
-			this.vertices[index1].y = (-position.y - x1 * h + y1 * w);
-			this.vertices[index1 + 1].y = (-position.y + x1 * h + y1 * w);
-			this.vertices[index1 + 2].y = (-position.y + x1 * h - y1 * w);
-			this.vertices[index1 + 3].y = (-position.y - x1 * h - y1 * w);
+			int vertex = quadIndex * 4;
+			this.vertices[vertex].x = (position.x - cos * w - sin * h);
+			this.vertices[vertex + 1].x = (position.x - cos * w + sin * h);
+			this.vertices[vertex + 2].x = (position.x + cos * w + sin * h);
+			this.vertices[vertex + 3].x = (position.x + cos * w - sin * h);
+			this.vertices[vertex].y = (-position.y - cos * h + sin * w);
+			this.vertices[vertex + 1].y = (-position.y + cos * h + sin * w);
+			this.vertices[vertex + 2].y = (-position.y + cos * h - sin * w);
+			this.vertices[vertex + 3].y = (-position.y - cos * h - sin * w);
 			this.z_offset += this.z_offset_inc;
-			this.vertices[index1].z = this.vertices[index1 + 1].z = this.vertices[index1 + 2].z = this.vertices[index1 + 3].z = this.z_offset;
-			this.colors[index1] = this.colors[index1 + 1] = this.colors[index1 + 2] = this.colors[index1 + 3] = color;
-			this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1].y = this.atlas_left_top[tex_index].y;
-			this.UVs[index1 + 1].y = this.atlas_right_bottom[tex_index].y;
-			this.UVs[index1 + 2].y = this.atlas_right_bottom[tex_index].y;
-			this.UVs[index1 + 3].y = this.atlas_left_top[tex_index].y;
+			this.vertices[vertex].z = this.vertices[vertex + 1].z = this.vertices[vertex + 2].z = this.vertices[vertex + 3].z = this.z_offset;
+			this.colors[vertex] = this.colors[vertex + 1] = this.colors[vertex + 2] = this.colors[vertex + 3] = color;
+			this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex].y = this.atlas_left_top[tex_index].y;
+			this.UVs[vertex + 1].y = this.atlas_right_bottom[tex_index].y;
+			this.UVs[vertex + 2].y = this.atlas_right_bottom[tex_index].y;
+			this.UVs[vertex + 3].y = this.atlas_left_top[tex_index].y;
 			++this.quadIndex;
 		}
 		
@@ -74,68 +74,68 @@ namespace Crossfire
 			position.y = (position.y - SCREEN_CENTER.y);
 			if (this.quadIndex >= this.numTotalQuads - 2)
 				return;
-			int index1 = this.quadIndex * 4;
-			this.vertices[index1].x = position.x - scale.x;
-			this.vertices[index1 + 1].x = position.x - scale.x;
-			this.vertices[index1 + 2].x = position.x + scale.x;
-			this.vertices[index1 + 3].x = position.x + scale.x;
-			this.vertices[index1].y = -position.y - scale.y;
-			this.vertices[index1 + 1].y = -position.y;
-			this.vertices[index1 + 2].y = -position.y;
-			this.vertices[index1 + 3].y = -position.y - scale.y;
+			int vertex = this.quadIndex * 4;
+			this.vertices[vertex].x = position.x - scale.x;
+			this.vertices[vertex + 1].x = position.x - scale.x;
+			this.vertices[vertex + 2].x = position.x + scale.x;
+			this.vertices[vertex + 3].x = position.x + scale.x;
+			this.vertices[vertex].y = -position.y - scale.y;
+			this.vertices[vertex + 1].y = -position.y;
+			this.vertices[vertex + 2].y = -position.y;
+			this.vertices[vertex + 3].y = -position.y - scale.y;
 			this.z_offset += this.z_offset_inc;
-			this.vertices[index1].z = this.vertices[index1 + 1].z = this.vertices[index1 + 2].z = this.vertices[index1 + 3].z = this.z_offset;
-			this.colors[index1] = this.colors[index1 + 1] = this.colors[index1 + 2] = this.colors[index1 + 3] = color;
-			this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 2].y = (this.atlas_left_top[tex_index].y + this.atlas_right_bottom[tex_index].y) * 0.5f;
-			this.UVs[index1 + 3].y = this.atlas_right_bottom[tex_index].y;
-			this.UVs[index1].y = this.atlas_right_bottom[tex_index].y;
-			this.UVs[index1 + 1].y = this.UVs[index1 + 2].y;
+			this.vertices[vertex].z = this.vertices[vertex + 1].z = this.vertices[vertex + 2].z = this.vertices[vertex + 3].z = this.z_offset;
+			this.colors[vertex] = this.colors[vertex + 1] = this.colors[vertex + 2] = this.colors[vertex + 3] = color;
+			this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 2].y = (this.atlas_left_top[tex_index].y + this.atlas_right_bottom[tex_index].y) * 0.5f;
+			this.UVs[vertex + 3].y = this.atlas_right_bottom[tex_index].y;
+			this.UVs[vertex].y = this.atlas_right_bottom[tex_index].y;
+			this.UVs[vertex + 1].y = this.UVs[vertex + 2].y;
 			++this.quadIndex;
-			index1 = this.quadIndex * 4;
-			this.vertices[index1].x = position.x - scale.x;
-			this.vertices[index1 + 1].x = position.x - scale.x;
-			this.vertices[index1 + 2].x = position.x + scale.x;
-			this.vertices[index1 + 3].x = position.x + scale.x;
-			this.vertices[index1].y = -position.y;
-			this.vertices[index1 + 1].y = -position.y + height;
-			this.vertices[index1 + 2].y = -position.y + height;
-			this.vertices[index1 + 3].y = -position.y;
+			vertex = this.quadIndex * 4;
+			this.vertices[vertex].x = position.x - scale.x;
+			this.vertices[vertex + 1].x = position.x - scale.x;
+			this.vertices[vertex + 2].x = position.x + scale.x;
+			this.vertices[vertex + 3].x = position.x + scale.x;
+			this.vertices[vertex].y = -position.y;
+			this.vertices[vertex + 1].y = -position.y + height;
+			this.vertices[vertex + 2].y = -position.y + height;
+			this.vertices[vertex + 3].y = -position.y;
 			this.z_offset += this.z_offset_inc;
-			this.vertices[index1].z = this.vertices[index1 + 1].z = this.vertices[index1 + 2].z = this.vertices[index1 + 3].z = this.z_offset;
-			this.colors[index1] = this.colors[index1 + 1] = this.colors[index1 + 2] = this.colors[index1 + 3] = color;
-			this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 2].y = (this.atlas_left_top[tex_index].y + this.atlas_right_bottom[tex_index].y) * 0.5f;
-			this.UVs[index1 + 3].y = this.UVs[index1 + 2].y;
-			this.UVs[index1].y = this.UVs[index1 + 2].y;
-			this.UVs[index1 + 1].y = this.UVs[index1 + 2].y;
+			this.vertices[vertex].z = this.vertices[vertex + 1].z = this.vertices[vertex + 2].z = this.vertices[vertex + 3].z = this.z_offset;
+			this.colors[vertex] = this.colors[vertex + 1] = this.colors[vertex + 2] = this.colors[vertex + 3] = color;
+			this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 2].y = (this.atlas_left_top[tex_index].y + this.atlas_right_bottom[tex_index].y) * 0.5f;
+			this.UVs[vertex + 3].y = this.UVs[vertex + 2].y;
+			this.UVs[vertex].y = this.UVs[vertex + 2].y;
+			this.UVs[vertex + 1].y = this.UVs[vertex + 2].y;
 			++this.quadIndex;
-			index1 = this.quadIndex * 4;
-			this.vertices[index1].x = position.x - scale.x;
-			this.vertices[index1 + 1].x = position.x - scale.x;
-			this.vertices[index1 + 2].x = position.x + scale.x;
-			this.vertices[index1 + 3].x = position.x + scale.x;
-			this.vertices[index1].y = -position.y + height;
-			this.vertices[index1 + 1].y = -position.y + height + scale.y;
-			this.vertices[index1 + 2].y = -position.y + height + scale.y;
-			this.vertices[index1 + 3].y = -position.y + height;
+			vertex = this.quadIndex * 4;
+			this.vertices[vertex].x = position.x - scale.x;
+			this.vertices[vertex + 1].x = position.x - scale.x;
+			this.vertices[vertex + 2].x = position.x + scale.x;
+			this.vertices[vertex + 3].x = position.x + scale.x;
+			this.vertices[vertex].y = -position.y + height;
+			this.vertices[vertex + 1].y = -position.y + height + scale.y;
+			this.vertices[vertex + 2].y = -position.y + height + scale.y;
+			this.vertices[vertex + 3].y = -position.y + height;
 			this.z_offset += this.z_offset_inc;
-			this.vertices[index1].z = this.vertices[index1 + 1].z = this.vertices[index1 + 2].z = this.vertices[index1 + 3].z = this.z_offset;
-			this.colors[index1] = this.colors[index1 + 1] = this.colors[index1 + 2] = this.colors[index1 + 3] = color;
-			this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 2].y = this.atlas_left_top[tex_index].y;
-			this.UVs[index1 + 3].y = (this.atlas_left_top[tex_index].y + this.atlas_right_bottom[tex_index].y) * 0.5f;
-			this.UVs[index1].y = this.UVs[index1 + 3].y;
-			this.UVs[index1 + 1].y = this.atlas_left_top[tex_index].y;
+			this.vertices[vertex].z = this.vertices[vertex + 1].z = this.vertices[vertex + 2].z = this.vertices[vertex + 3].z = this.z_offset;
+			this.colors[vertex] = this.colors[vertex + 1] = this.colors[vertex + 2] = this.colors[vertex + 3] = color;
+			this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 2].y = this.atlas_left_top[tex_index].y;
+			this.UVs[vertex + 3].y = (this.atlas_left_top[tex_index].y + this.atlas_right_bottom[tex_index].y) * 0.5f;
+			this.UVs[vertex].y = this.UVs[vertex + 3].y;
+			this.UVs[vertex + 1].y = this.atlas_left_top[tex_index].y;
 			++this.quadIndex;
 		}
 
@@ -145,85 +145,85 @@ namespace Crossfire
 			position.y = position.y - SCREEN_CENTER.y;
 			if (this.quadIndex >= this.numTotalQuads)
 				return;
-			float y1 = Mathf.Sin(rotation);
-			float x1 = Mathf.Cos(rotation);
-			int index1 = this.quadIndex * 4;
-			this.vertices[index1].x = position.x - x1 * scale.x - y1 * scale.y;
-			this.vertices[index1 + 1].x = position.x - x1 * scale.x + y1 * scale.y;
-			this.vertices[index1 + 2].x = position.x + x1 * scale.x + y1 * scale.y;
-			this.vertices[index1 + 3].x = position.x + x1 * scale.x - y1 * scale.y;
-			this.vertices[index1].y = -position.y - x1 * scale.y + y1 * scale.x;
-			this.vertices[index1 + 1].y = -position.y + x1 * scale.y + y1 * scale.x;
-			this.vertices[index1 + 2].y = -position.y + x1 * scale.y - y1 * scale.x;
-			this.vertices[index1 + 3].y = -position.y - x1 * scale.y - y1 * scale.x;
+			float sin = Mathf.Sin(rotation);
+			float cos = Mathf.Cos(rotation);
+			int vertex = this.quadIndex * 4;
+			this.vertices[vertex].x = position.x - cos * scale.x - sin * scale.y;
+			this.vertices[vertex + 1].x = position.x - cos * scale.x + sin * scale.y;
+			this.vertices[vertex + 2].x = position.x + cos * scale.x + sin * scale.y;
+			this.vertices[vertex + 3].x = position.x + cos * scale.x - sin * scale.y;
+			this.vertices[vertex].y = -position.y - cos * scale.y + sin * scale.x;
+			this.vertices[vertex + 1].y = -position.y + cos * scale.y + sin * scale.x;
+			this.vertices[vertex + 2].y = -position.y + cos * scale.y - sin * scale.x;
+			this.vertices[vertex + 3].y = -position.y - cos * scale.y - sin * scale.x;
 			this.z_offset += this.z_offset_inc;
-			this.vertices[index1].z = this.vertices[index1 + 1].z = this.vertices[index1 + 2].z = this.vertices[index1 + 3].z = this.z_offset;
-			this.colors[index1] = this.colors[index1 + 1] = this.colors[index1 + 2] = this.colors[index1 + 3] = color;
+			this.vertices[vertex].z = this.vertices[vertex + 1].z = this.vertices[vertex + 2].z = this.vertices[vertex + 3].z = this.z_offset;
+			this.colors[vertex] = this.colors[vertex + 1] = this.colors[vertex + 2] = this.colors[vertex + 3] = color;
 			switch (dir)
 			{
 				case 0:
-					this.colors[index1].a = this.colors[index1 + 1].a = 0.0f;
+					this.colors[vertex].a = this.colors[vertex + 1].a = 0.0f;
 					break;
 				case 1:
-					this.colors[index1 + 1].a = this.colors[index1 + 2].a = 0.0f;
+					this.colors[vertex + 1].a = this.colors[vertex + 2].a = 0.0f;
 					break;
 				case 2:
-					this.colors[index1 + 2].a = this.colors[index1 + 3].a = 0.0f;
+					this.colors[vertex + 2].a = this.colors[vertex + 3].a = 0.0f;
 					break;
 				case 3:
-					this.colors[index1 + 3].a = this.colors[index1].a = 0.0f;
+					this.colors[vertex + 3].a = this.colors[vertex].a = 0.0f;
 					break;
 			}
-			this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 2].y = this.atlas_left_top[tex_index].y;
-			this.UVs[index1 + 3].y = this.atlas_right_bottom[tex_index].y;
-			this.UVs[index1].y = this.atlas_right_bottom[tex_index].y;
-			this.UVs[index1 + 1].y = this.atlas_left_top[tex_index].y;
+			this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 2].y = this.atlas_left_top[tex_index].y;
+			this.UVs[vertex + 3].y = this.atlas_right_bottom[tex_index].y;
+			this.UVs[vertex].y = this.atlas_right_bottom[tex_index].y;
+			this.UVs[vertex + 1].y = this.atlas_left_top[tex_index].y;
 			++this.quadIndex;
 		}
 
 		public void DrawQuadFlip(Vector2 position, Vector2 scale, Color color, int tex_index, bool flip)
 		{
-			float x1 = position.x - SCREEN_CENTER.x;
-			float y1 = position.y - SCREEN_CENTER.y;
+			float x = position.x - SCREEN_CENTER.x;
+			float y = position.y - SCREEN_CENTER.y;
 			if (this.quadIndex >= this.numTotalQuads)
 				return;
-			int index1 = this.quadIndex * 4;
-			this.vertices[index1].x = x1 - scale.x;
-			this.vertices[index1 + 1].x = x1 - scale.x;
-			this.vertices[index1 + 2].x = x1 + scale.x;
-			this.vertices[index1 + 3].x = x1 + scale.x;
-			this.vertices[index1].y = -y1 - scale.y;
-			this.vertices[index1 + 1].y = -y1 + scale.y;
-			this.vertices[index1 + 2].y = -y1 + scale.y;
-			this.vertices[index1 + 3].y = -y1 - scale.y;
+			int vertex = this.quadIndex * 4;
+			this.vertices[vertex].x = x - scale.x;
+			this.vertices[vertex + 1].x = x - scale.x;
+			this.vertices[vertex + 2].x = x + scale.x;
+			this.vertices[vertex + 3].x = x + scale.x;
+			this.vertices[vertex].y = -y - scale.y;
+			this.vertices[vertex + 1].y = -y + scale.y;
+			this.vertices[vertex + 2].y = -y + scale.y;
+			this.vertices[vertex + 3].y = -y - scale.y;
 			this.z_offset += this.z_offset_inc;
-			this.vertices[index1].z = this.vertices[index1 + 1].z = this.vertices[index1 + 2].z = this.vertices[index1 + 3].z = this.z_offset;
-			this.colors[index1] = this.colors[index1 + 1] = this.colors[index1 + 2] = this.colors[index1 + 3] = color;
+			this.vertices[vertex].z = this.vertices[vertex + 1].z = this.vertices[vertex + 2].z = this.vertices[vertex + 3].z = this.z_offset;
+			this.colors[vertex] = this.colors[vertex + 1] = this.colors[vertex + 2] = this.colors[vertex + 3] = color;
 			if (!flip)
 			{
-				this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-				this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-				this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-				this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-				this.UVs[index1 + 2].y = this.atlas_left_top[tex_index].y;
-				this.UVs[index1 + 3].y = this.atlas_right_bottom[tex_index].y;
-				this.UVs[index1].y = this.atlas_right_bottom[tex_index].y;
-				this.UVs[index1 + 1].y = this.atlas_left_top[tex_index].y;
+				this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+				this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+				this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+				this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+				this.UVs[vertex + 2].y = this.atlas_left_top[tex_index].y;
+				this.UVs[vertex + 3].y = this.atlas_right_bottom[tex_index].y;
+				this.UVs[vertex].y = this.atlas_right_bottom[tex_index].y;
+				this.UVs[vertex + 1].y = this.atlas_left_top[tex_index].y;
 			}
 			else
 			{
-				this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-				this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-				this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-				this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-				this.UVs[index1].y = this.atlas_left_top[tex_index].y;
-				this.UVs[index1 + 1].y = this.atlas_right_bottom[tex_index].y;
-				this.UVs[index1 + 2].y = this.atlas_right_bottom[tex_index].y;
-				this.UVs[index1 + 3].y = this.atlas_left_top[tex_index].y;
+				this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+				this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+				this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+				this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+				this.UVs[vertex].y = this.atlas_left_top[tex_index].y;
+				this.UVs[vertex + 1].y = this.atlas_right_bottom[tex_index].y;
+				this.UVs[vertex + 2].y = this.atlas_right_bottom[tex_index].y;
+				this.UVs[vertex + 3].y = this.atlas_left_top[tex_index].y;
 			}
 			++this.quadIndex;
 		}
@@ -234,41 +234,41 @@ namespace Crossfire
 			position.y = position.y - SCREEN_CENTER.y;
 			if (this.quadIndex >= this.numTotalQuads)
 				return;
-			int index1 = this.quadIndex * 4;
-			this.vertices[index1].x = position.x - scale.x;
-			this.vertices[index1 + 1].x = position.x - scale.x;
-			this.vertices[index1 + 2].x = position.x + scale.x;
-			this.vertices[index1 + 3].x = position.x + scale.x;
-			this.vertices[index1].y = -position.y - scale.y * partial;
-			this.vertices[index1 + 1].y = -position.y + scale.y * partial;
-			this.vertices[index1 + 2].y = -position.y + scale.y * partial;
-			this.vertices[index1 + 3].y = -position.y - scale.y * partial;
+			int vertex = this.quadIndex * 4;
+			this.vertices[vertex].x = position.x - scale.x;
+			this.vertices[vertex + 1].x = position.x - scale.x;
+			this.vertices[vertex + 2].x = position.x + scale.x;
+			this.vertices[vertex + 3].x = position.x + scale.x;
+			this.vertices[vertex].y = -position.y - scale.y * partial;
+			this.vertices[vertex + 1].y = -position.y + scale.y * partial;
+			this.vertices[vertex + 2].y = -position.y + scale.y * partial;
+			this.vertices[vertex + 3].y = -position.y - scale.y * partial;
 			this.z_offset += this.z_offset_inc;
-			this.vertices[index1].z = this.vertices[index1 + 1].z = this.vertices[index1 + 2].z = this.vertices[index1 + 3].z = this.z_offset;
-			this.colors[index1] = this.colors[index1 + 1] = this.colors[index1 + 2] = this.colors[index1 + 3] = color;
-			float left = WeightedAverage(this.atlas_left_top[tex_index].y, this.atlas_right_bottom[tex_index].y, 0.5f - partial * 0.5f);
-			float right = WeightedAverage(this.atlas_left_top[tex_index].y, this.atlas_right_bottom[tex_index].y, 0.5f + partial * 0.5f);
+			this.vertices[vertex].z = this.vertices[vertex + 1].z = this.vertices[vertex + 2].z = this.vertices[vertex + 3].z = this.z_offset;
+			this.colors[vertex] = this.colors[vertex + 1] = this.colors[vertex + 2] = this.colors[vertex + 3] = color;
+			float v_top = WeightedAverage(this.atlas_left_top[tex_index].y, this.atlas_right_bottom[tex_index].y, 0.5f - partial * 0.5f);
+			float v_bottom = WeightedAverage(this.atlas_left_top[tex_index].y, this.atlas_right_bottom[tex_index].y, 0.5f + partial * 0.5f);
 			if (!flip)
 			{
-				this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-				this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-				this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-				this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-				this.UVs[index1 + 2].y = left;
-				this.UVs[index1 + 3].y = right;
-				this.UVs[index1].y = right;
-				this.UVs[index1 + 1].y = left;
+				this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+				this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+				this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+				this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+				this.UVs[vertex + 2].y = v_top;
+				this.UVs[vertex + 3].y = v_bottom;
+				this.UVs[vertex].y = v_bottom;
+				this.UVs[vertex + 1].y = v_top;
 			}
 			else
 			{
-				this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-				this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-				this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-				this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-				this.UVs[index1].y = left;
-				this.UVs[index1 + 1].y = right;
-				this.UVs[index1 + 2].y = right;
-				this.UVs[index1 + 3].y = left;
+				this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+				this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+				this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+				this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+				this.UVs[vertex].y = v_top;
+				this.UVs[vertex + 1].y = v_bottom;
+				this.UVs[vertex + 2].y = v_bottom;
+				this.UVs[vertex + 3].y = v_top;
 			}
 			++this.quadIndex;
 		}
@@ -279,43 +279,43 @@ namespace Crossfire
 		position.y = position.y - SCREEN_CENTER.y;
 		if (this.quadIndex >= this.numTotalQuads)
 			return;
-		float y1 = Mathf.Sin(rotation);
-		float x1 = Mathf.Cos(rotation);
-		int index1 = this.quadIndex * 4;
-		this.vertices[index1].x = position.x - x1 * scale.x - y1 * scale.y * partial;
-		this.vertices[index1 + 1].x = position.x - x1 * scale.x + y1 * scale.y * partial;
-		this.vertices[index1 + 2].x = position.x + x1 * scale.x + y1 * scale.y * partial;
-		this.vertices[index1 + 3].x = position.x + x1 * scale.x - y1 * scale.y * partial;
-		this.vertices[index1].y = -position.y - x1 * scale.y * partial + y1 * scale.x;
-		this.vertices[index1 + 1].y = -position.y + x1 * scale.y * partial + y1 * scale.x;
-		this.vertices[index1 + 2].y = -position.y + x1 * scale.y * partial - y1 * scale.x;
-		this.vertices[index1 + 3].y = -position.y - x1 * scale.y * partial - y1 * scale.x;
+		float sin = Mathf.Sin(rotation);
+		float cos = Mathf.Cos(rotation);
+		int vertex = this.quadIndex * 4;
+		this.vertices[vertex].x = position.x - cos * scale.x - sin * scale.y * partial;
+		this.vertices[vertex + 1].x = position.x - cos * scale.x + sin * scale.y * partial;
+		this.vertices[vertex + 2].x = position.x + cos * scale.x + sin * scale.y * partial;
+		this.vertices[vertex + 3].x = position.x + cos * scale.x - sin * scale.y * partial;
+		this.vertices[vertex].y = -position.y - cos * scale.y * partial + sin * scale.x;
+		this.vertices[vertex + 1].y = -position.y + cos * scale.y * partial + sin * scale.x;
+		this.vertices[vertex + 2].y = -position.y + cos * scale.y * partial - sin * scale.x;
+		this.vertices[vertex + 3].y = -position.y - cos * scale.y * partial - sin * scale.x;
 		this.z_offset += this.z_offset_inc;
-		this.vertices[index1].z = this.vertices[index1 + 1].z = this.vertices[index1 + 2].z = this.vertices[index1 + 3].z = this.z_offset;
-		this.colors[index1] = this.colors[index1 + 1] = this.colors[index1 + 2] = this.colors[index1 + 3] = color;
-		float left = WeightedAverage(this.atlas_left_top[tex_index].y, this.atlas_right_bottom[tex_index].y, 0.5f - partial * 0.5f);
-		float right = WeightedAverage(this.atlas_left_top[tex_index].y, this.atlas_right_bottom[tex_index].y, 0.5f + partial * 0.5f);
+		this.vertices[vertex].z = this.vertices[vertex + 1].z = this.vertices[vertex + 2].z = this.vertices[vertex + 3].z = this.z_offset;
+		this.colors[vertex] = this.colors[vertex + 1] = this.colors[vertex + 2] = this.colors[vertex + 3] = color;
+		float v_top = WeightedAverage(this.atlas_left_top[tex_index].y, this.atlas_right_bottom[tex_index].y, 0.5f - partial * 0.5f);
+		float v_bottom = WeightedAverage(this.atlas_left_top[tex_index].y, this.atlas_right_bottom[tex_index].y, 0.5f + partial * 0.5f);
 		if (!flip)
 		{
-			this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 2].y = left;
-			this.UVs[index1 + 3].y = right;
-			this.UVs[index1].y = right;
-			this.UVs[index1 + 1].y = left;
+			this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 2].y = v_top;
+			this.UVs[vertex + 3].y = v_bottom;
+			this.UVs[vertex].y = v_bottom;
+			this.UVs[vertex + 1].y = v_top;
 		}
 		else
 		{
-			this.UVs[index1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 1].x = this.atlas_left_top[tex_index].x;
-			this.UVs[index1 + 2].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1 + 3].x = this.atlas_right_bottom[tex_index].x;
-			this.UVs[index1].y = left;
-			this.UVs[index1 + 1].y = right;
-			this.UVs[index1 + 2].y = right;
-			this.UVs[index1 + 3].y = left;
+			this.UVs[vertex].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 1].x = this.atlas_left_top[tex_index].x;
+			this.UVs[vertex + 2].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex + 3].x = this.atlas_right_bottom[tex_index].x;
+			this.UVs[vertex].y = v_top;
+			this.UVs[vertex + 1].y = v_bottom;
+			this.UVs[vertex + 2].y = v_bottom;
+			this.UVs[vertex + 3].y = v_top;
 		}
 		++this.quadIndex;
 	}

@@ -114,7 +114,7 @@ namespace Crossfire
 			Vector2 half = UIElementExtents(e);
 			Vector2 down = Vector2.up;
 			float w = half.x * 2f - 24f;
-			float hw;
+			float text_width;
 			string s;
 
 			switch (e.type)
@@ -167,15 +167,15 @@ namespace Crossfire
 					DrawUIText(e.display_string2, p + down * 22f, 12f, text, a, 1200f, 0.5f);
 					break;
 				case UIElementType.MEDIUM_POPUP:
-					hw = Mathf.Max(StringWidth(e.display_string, 24f), Mathf.Max(StringWidth(e.display_string2, 12f), StringWidth(e.display_string3, 12f)));
-					DrawUIPanel(p, new Vector2(Mathf.Min(hw * 0.5f + 30f, 620f), 42f), fill, line, a);
+					text_width = Mathf.Max(StringWidth(e.display_string, 24f), Mathf.Max(StringWidth(e.display_string2, 12f), StringWidth(e.display_string3, 12f)));
+					DrawUIPanel(p, new Vector2(Mathf.Min(text_width * 0.5f + 30f, 620f), 42f), fill, line, a);
 					DrawUIText(e.display_string2, p - down * 24f, 12f, text, a, 1200f, 0.5f);
 					DrawUIText(e.display_string, p + down * 2f, 24f, C_ui_highlight2, a, 1200f, 0.5f);
 					DrawUIText(e.display_string3, p + down * 28f, 12f, text, a, 1200f, 0.5f);
 					break;
 				case UIElementType.BIG_POPUP:
-					hw = Mathf.Max(StringWidth(e.display_string, 34f), Mathf.Max(StringWidth(e.display_string2, 16f), StringWidth(e.display_string3, 16f)));
-					DrawUIPanel(p, new Vector2(Mathf.Min(hw * 0.5f + 40f, 620f), 64f), fill, line, a);
+					text_width = Mathf.Max(StringWidth(e.display_string, 34f), Mathf.Max(StringWidth(e.display_string2, 16f), StringWidth(e.display_string3, 16f)));
+					DrawUIPanel(p, new Vector2(Mathf.Min(text_width * 0.5f + 40f, 620f), 64f), fill, line, a);
 					DrawUIText(e.display_string3, p - down * 42f, 16f, text, a, 1200f, 0.5f);
 					DrawUIText(e.display_string, p, 34f, C_ui_highlight2, a, 1200f, 0.5f);
 					DrawUIText(e.display_string2, p + down * 42f, 16f, text, a, 1200f, 0.5f);
@@ -318,19 +318,19 @@ namespace Crossfire
 		private void DrawUIPowerMeter(UIElement e, float a)
 		{
 			Player pl = player_manager.player[0];
-			Vector2 c = pl.position;
-			c.y += (c.y < ARENA_CENTER.y) ? 48f : -48f;
-			c.x -= (pl.super_segments - 1) * 16f;
+			Vector2 seg_pos = pl.position;
+			seg_pos.y += (seg_pos.y < ARENA_CENTER.y) ? 48f : -48f;
+			seg_pos.x -= (pl.super_segments - 1) * 16f;
 			for (int i = 0; i < pl.super_segments; i++)
 			{
 				float f = i < pl.segments_full ? 1f : (i == pl.segments_full ? Mathf.Clamp01(e.anim_state) : 0f);
-				DrawQuadUIRotated(c, 14f, 4f, 0f, C_ui_backdrop2, a * 0.6f, 64);
+				DrawQuadUIRotated(seg_pos, 14f, 4f, 0f, C_ui_backdrop2, a * 0.6f, 64);
 				if (f > 0f)
 				{
 					Color clr = i < pl.segments_full ? (pl.meter_flash > 0f ? Color.white : C_ui_highlight1) : C_ui_outline2;
-					DrawQuadUIRotated(c - Vector2.right * (14f * (1f - f)), 14f * f, 4f, 0f, clr, a, 64);
+					DrawQuadUIRotated(seg_pos - Vector2.right * (14f * (1f - f)), 14f * f, 4f, 0f, clr, a, 64);
 				}
-				c.x += 32f;
+				seg_pos.x += 32f;
 			}
 		}
 
@@ -348,11 +348,11 @@ namespace Crossfire
 					12f, C_ui_outline2, a, 0f, 0f);
 				for (int col = 0; col < 5; col++)
 				{
-					Vector2 c = new Vector2(x + US_COLUMN_SPACING * US_CELL_OFFSETS[col], y);
+					Vector2 cell = new Vector2(x + US_COLUMN_SPACING * US_CELL_OFFSETS[col], y);
 					bool on = col == 0 ? pl.upgrade[i] == 0 : pl.upgrade[i] >= col;
 					bool sel = menu_selection == i * 5 + col;
-					DrawUIPanel(c, button_upgrade, on ? C_ui_backdrop2 : C_ui_backdrop0, sel ? C_ui_highlight1 : C_ui_outline1, a);
-					DrawUIText(col == 0 ? "0" : pl.UpgradeCostLevel(i, col - 1).ToString(), c, US_BUTTON_SIZE, on ? C_ui_highlight2 : C_ui_outline2, a, 0f, 0.5f);
+					DrawUIPanel(cell, button_upgrade, on ? C_ui_backdrop2 : C_ui_backdrop0, sel ? C_ui_highlight1 : C_ui_outline1, a);
+					DrawUIText(col == 0 ? "0" : pl.UpgradeCostLevel(i, col - 1).ToString(), cell, US_BUTTON_SIZE, on ? C_ui_highlight2 : C_ui_outline2, a, 0f, 0.5f);
 				}
 			}
 		}
@@ -370,14 +370,14 @@ namespace Crossfire
 			DrawUIText("ACHIEVEMENTS - " + done + "/" + n, p - Vector2.up * 270f, 30f, C_ui_highlight2, a, 0f, 0.5f);
 			for (int i = 0; i < n; i++)
 			{
-				bool c = achievements.achieve_complete[i];
+				bool complete = achievements.achieve_complete[i];
 				Vector2 r = p + new Vector2(i < rows ? -310f : 310f, -215f + (i % rows) * 50f);
-				DrawUIPanel(r, new Vector2(300f, 22f), c ? C_ui_backdrop2 : C_ui_backdrop0, c ? C_ui_highlight1 : C_ui_outline1, a);
-				DrawUIText(achievements.achieve_name[i], r + new Vector2(-288f, -8f), 13f, c ? C_ui_highlight2 : C_ui_outline2, a, 400f, 0f);
+				DrawUIPanel(r, new Vector2(300f, 22f), complete ? C_ui_backdrop2 : C_ui_backdrop0, complete ? C_ui_highlight1 : C_ui_outline1, a);
+				DrawUIText(achievements.achieve_name[i], r + new Vector2(-288f, -8f), 13f, complete ? C_ui_highlight2 : C_ui_outline2, a, 400f, 0f);
 				DrawUIText(achievements.achieve_desc[i], r + new Vector2(-288f, 11f), 9f, C_ui_outline2, a, 576f, 0f);
 				long v = achievements.achieve_value[i] < achievements.achieve_target[i] ? achievements.achieve_value[i] : achievements.achieve_target[i];
-				string s = c ? "COMPLETE" : ConvertToScore(v) + "/" + ConvertToScore(achievements.achieve_target[i]);
-				DrawUIText(s, r + new Vector2(288f, -8f), 11f, c ? C_ui_highlight1 : C_ui_outline2, a, 150f, 1f);
+				string s = complete ? "COMPLETE" : ConvertToScore(v) + "/" + ConvertToScore(achievements.achieve_target[i]);
+				DrawUIText(s, r + new Vector2(288f, -8f), 11f, complete ? C_ui_highlight1 : C_ui_outline2, a, 150f, 1f);
 			}
 		}
 

@@ -456,7 +456,7 @@ namespace Crossfire
                 {
                     c = player_manager.player[i].color;
                     c.a = player_manager.player[i].alpha * (0.3f * glow_mod);
-                    DrawQuad(player_manager.player[i].position, Vector2.one * MENU_SPACING_SMALL, c, 48);
+                    DrawQuad(player_manager.player[i].position, Vector2.one * 80f, c, 48);
                 }
             }
 
@@ -530,7 +530,7 @@ namespace Crossfire
             // state and the warp state into account.
 
             Vector2 cursor_pos = Vector2.zero;
-            float damage = 1;
+            float flash_alpha = 1;
             for (int i = 0; i < player_manager.num_players; i++)
             {
                 if (player_manager.player[i].alive)
@@ -539,11 +539,11 @@ namespace Crossfire
                     {
                         // This is the white flash that plays in rhythm to remind the player they are
                         // taking damage.
-                        damage = Player.DAMAGE_FLASH[(int)player_manager.player[i].damage_flash % 6];
+                        flash_alpha = Player.DAMAGE_FLASH[(int)player_manager.player[i].damage_flash % 6];
                     }
                     else
                     {
-                        damage = 1f;
+                        flash_alpha = 1f;
                     }
                     if (!player_manager.player[i].warping)
                     {
@@ -561,11 +561,11 @@ namespace Crossfire
                             DrawQuadFlip(cursor_pos, player_manager.player[i].scale, c, 53, player_manager.player[i].draw_flipped);
                         }
                         c = player_manager.player[i].color2;
-                        c.a = player_manager.player[i].alpha * damage;
+                        c.a = player_manager.player[i].alpha * flash_alpha;
                         DrawQuadFlip(player_manager.player[i].position, player_manager.player[i].scale, c, 54, player_manager.player[i].draw_flipped);
                         // MAIN BODY //
                         c = player_manager.player[i].color_back;
-                        c.a = player_manager.player[i].alpha * damage;
+                        c.a = player_manager.player[i].alpha * flash_alpha;
                         DrawQuadFlip(player_manager.player[i].position, player_manager.player[i].scale, c, 12, player_manager.player[i].draw_flipped);
                         if (player_manager.player[i].power_active)
                         {
@@ -578,7 +578,7 @@ namespace Crossfire
                         {
                             // Normally, the highlight is the same color as the rest of the ship.
                             c = player_manager.player[i].color2;
-                            c.a = player_manager.player[i].alpha * damage * 0.75f;
+                            c.a = player_manager.player[i].alpha * flash_alpha * 0.75f;
                             DrawQuadFlip(player_manager.player[i].position, player_manager.player[i].scale * 1.03f, c, 53, player_manager.player[i].draw_flipped);
                         }
                     }
@@ -586,10 +586,10 @@ namespace Crossfire
                     {
                         // WARP EFFECT //
                         c = player_manager.player[i].color0;
-                        c.a = player_manager.player[i].alpha * damage;
+                        c.a = player_manager.player[i].alpha * flash_alpha;
                         DrawQuadFlip(player_manager.player[i].position, player_manager.player[i].scale, c, 11, player_manager.player[i].draw_flipped);
                         c = player_manager.player[i].color2;
-                        c.a = player_manager.player[i].alpha * damage * 0.5f;
+                        c.a = player_manager.player[i].alpha * flash_alpha * 0.5f;
                         DrawQuadFlip(player_manager.player[i].position, player_manager.player[i].scale * 1.03f, c, 53, player_manager.player[i].draw_flipped);
                         c = player_manager.player[i].color_back;
                         c.a = player_manager.player[i].alpha * (0.5f + player_manager.player[i].pulse_out * 0.1f);
@@ -599,7 +599,7 @@ namespace Crossfire
                     {
                         // When a shield is active, the ship is surrounded with a rotated and
                         // color-shifted effect that uses a random alpha to appear to flicker.
-                        c = HSBColor.ConvertToColor(UnityEngine.Random.Range(FRAMETIME_MINIMUM, 0.3f), 0.8f, 1f);
+                        c = HSBColor.ConvertToColor(UnityEngine.Random.Range(0.025f, 0.3f), 0.8f, 1f);
                         if (player_manager.player[i].shield_timer < 2f)
                         {
                             c.a = player_manager.player[i].alpha * UnityEngine.Random.Range(0f, 0.7f);
@@ -608,7 +608,7 @@ namespace Crossfire
                         {
                             c.a = player_manager.player[i].alpha * 0.6f;
                         }
-                        DrawQuadRotated(player_manager.player[i].position, Vector2.one * UnityEngine.Random.Range(43f, 44f), UnityEngine.Random.Range(0f, DEGREES_360), c, 46);
+                        DrawQuadRotated(player_manager.player[i].position, Vector2.one * UnityEngine.Random.Range(43f, 44f), UnityEngine.Random.Range(0f, TWO_PI), c, 46);
                     }
                 }
             }
@@ -717,7 +717,7 @@ namespace Crossfire
             }
             // Only burner-type enemies use beams at this time.
             float size_offset;
-            Vector2 size_offset2 = Vector2.right * 50f + Vector2.up * 12f;
+            Vector2 flare_size = Vector2.right * 50f + Vector2.up * 12f;
             for (int i = 0; i < EnemyManager.MAX_ENEMIES; i++)
             {
                 if (enemy_manager.enemy[i].alive)
@@ -741,16 +741,16 @@ namespace Crossfire
                                 scale.x = enemy.position.x;
                                 scale.y = enemy.beam_hit_pos;
                                 size_offset = UnityEngine.Random.Range(1.1f, 1.3f) * (enemy.mega ? 2f : 1f);
-                                DrawQuad(scale, size_offset2 * size_offset, c, 6);
+                                DrawQuad(scale, flare_size * size_offset, c, 6);
                                 // Sparks are released where the beam hits.
                                 if (enemy.mega)
                                 {
-                                    particle_manager.CreateParticleStreaks(4, scale, 35f, 15f, 3, enemy.rotation + DEGREES_180,
+                                    particle_manager.CreateParticleStreaks(4, scale, 35f, 15f, 3, enemy.rotation + PI,
                                         Vector2.one * 8.5f, Vector2.one * -0.25f, 2f, 9f, 0.009f, 0.03f, 0.16f, 0.8f, 0.9f, 1f, 1.5f);
                                 }
                                 else
                                 {
-                                    particle_manager.CreateParticleStreaks(4, scale, 20f, 15f, 1, enemy.rotation + DEGREES_180,
+                                    particle_manager.CreateParticleStreaks(4, scale, 20f, 15f, 1, enemy.rotation + PI,
                                         Vector2.one * 8f, Vector2.one * -0.25f, 1f, 7f, 0.009f, 0.03f, 0.16f, 0.8f, 0.9f, 1f, 1.5f);
                                 }
                             }
@@ -758,7 +758,7 @@ namespace Crossfire
                             {
                                 // While the burner is charging, a single warning bar is drawn to the edge
                                 // of the arena.
-                                size_offset = enemy.refire < 50f ? UnityEngine.Random.Range(0.225f, 0.3f) : (60f - enemy.refire) * FRAMETIME_MINIMUM;
+                                size_offset = enemy.refire < 50f ? UnityEngine.Random.Range(0.225f, 0.3f) : (60f - enemy.refire) * 0.025f;
                                 c = HSBColor.ConvertToColor(UnityEngine.Random.Range(0.03f, 0.13f), 0.9f, 0.8f);
                                 c.a = enemy.alpha;
                                 enemy.beam_hit_pos = enemy.flipped ? 45f : ARENA_BOTTOM;
@@ -772,8 +772,8 @@ namespace Crossfire
                         {
                             c = HSBColor.ConvertToColor(UnityEngine.Random.Range(0.65f, 0.95f), 0.7f, 0.9f);
                             c.a = enemy.alpha * 0.8f;
-                            size_offset = (TILE_SIZE - enemy.refire) * 0.03f * UnityEngine.Random.Range(1f, 1.4f);
-                            DrawQuad(enemy.position, size_offset2 * size_offset, c, 6);
+                            size_offset = (40f - enemy.refire) * 0.03f * UnityEngine.Random.Range(1f, 1.4f);
+                            DrawQuad(enemy.position, flare_size * size_offset, c, 6);
                         }
                     }
                 }
@@ -783,28 +783,26 @@ namespace Crossfire
         private void DrawBurnerBar(Vector2 position, Vector2 scale, Color c, bool flipped, float hit_pos)
         {
             // Drawing one bar of a burner beam stretches it from the enemy to the hit position.
-            float size_offset = 0f;
+            float length = 0f;
             if (flipped)
             {
-                size_offset = position.y - hit_pos;
+                length = position.y - hit_pos;
                 // position.y stays the same.
             }
             else
             {
-                size_offset = hit_pos - position.y;
+                length = hit_pos - position.y;
                 position.y = hit_pos;
             }
-            DrawBarVertical(position, scale, size_offset, c, 48);
+            DrawBarVertical(position, scale, length, c, 48);
         }
 
         private void DrawProjectilesPlayer()
         {
             Projectile projectile;
-            int index = 0;
             for (int p = 0; p < projectile_manager.num_player_projectiles; p++)
             {
-                index = projectile_manager.player_sorter[p];
-                projectile = projectile_manager.projectile[index];
+                projectile = projectile_manager.projectile[projectile_manager.player_sorter[p]];
                 DrawQuadRotated(projectile.position, projectile.scale, projectile.rotation,
                     projectile.color, projectile.texture_index);
             }

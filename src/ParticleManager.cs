@@ -116,14 +116,14 @@ namespace Crossfire
             int n = Count(count);
             for (int i = 0; i < n; i++)
             {
-                float a = Random.Range(0f, CrossfireGame.TWO_PI);
+                float angle = Random.Range(0f, CrossfireGame.TWO_PI);
                 float h_min = hue_min;
                 float h_max = hue_max;
                 if (rainbow)
                 {
                     h_min = h_max = (hue_min + Random.Range(-0.15f, 0.15f) + 1f) % 1f;
                 }
-                Spawn(tex, pos, game.AngleToVector(a), Random.Range(spd_min, spd_max), friction, a, 0f, scale,
+                Spawn(tex, pos, game.AngleToVector(angle), Random.Range(spd_min, spd_max), friction, angle, 0f, scale,
                     growth * Random.Range(grow_min, grow_max), h_min, h_max, sat, alpha, Random.Range(decay_min, decay_max));
             }
         }
@@ -154,10 +154,10 @@ namespace Crossfire
             float start = Random.Range(0f, CrossfireGame.TWO_PI);
             for (int i = 0; i < n; i++)
             {
-                float a = start + i * CrossfireGame.TWO_PI / n;
-                Vector2 dir = game.AngleToVector(a);
-                float h = hue_min + (hue_max - hue_min) * (0.5f - 0.5f * Mathf.Cos(a));
-                Spawn(tex, pos + dir * Random.Range(radius_min, radius_max), dir, Random.Range(spd_min, spd_max), friction, a + rot_offset, 0f,
+                float angle = start + i * CrossfireGame.TWO_PI / n;
+                Vector2 dir = game.AngleToVector(angle);
+                float h = hue_min + (hue_max - hue_min) * (0.5f - 0.5f * Mathf.Cos(angle));
+                Spawn(tex, pos + dir * Random.Range(radius_min, radius_max), dir, Random.Range(spd_min, spd_max), friction, angle + rot_offset, 0f,
                     scale, growth, h, h, sat, alpha, decay);
             }
         }
