@@ -199,7 +199,7 @@ namespace Crossfire
 					menu_selection = mode_start + (hyper_mode ? 6 : 0);
 					SetGridSelect (menu_selection);
 
-					HighlightSelection (UNLOCKS_MAX + 7, 1, menu_selection);
+					HighlightSelection (18, 1, menu_selection);
 					mode_select_scroll = mode_select_destination;
 
 					#endregion
@@ -222,11 +222,11 @@ namespace Crossfire
 					mode_select_scroll = virtual_selection_scroll * FRAMETIME_RATIO + mode_select_scroll * (1 - FRAMETIME_RATIO);
 
 					if (state_timer > 0.5f) {
-						if (mode_select_scroll < -MS_PAGE_WIDTH + BORDERS_THICK || mode_select_scroll > -100) {
+						if (mode_select_scroll < -MS_PAGE_WIDTH + 100 || mode_select_scroll > -100) {
 
 							// Scroll
-							if (UpdateMenuSelectionScroll (UNLOCKS_MAX + 7, UNLOCKS_MAX + 7, 1, mode_select_scroll)) {
-								HighlightSelection (UNLOCKS_MAX + 7, 1, menu_selection);
+							if (UpdateMenuSelectionScroll (18, 18, 1, mode_select_scroll)) {
+								HighlightSelection (18, 1, menu_selection);
 								audio.PlayCueUI (33);
 
 								// Scroll to left page
@@ -255,7 +255,7 @@ namespace Crossfire
 
 							// Selection
 							if (PressedEnter () || PressedBack ()) {
-								HighlightSelection (UNLOCKS_MAX + 7, 1, menu_selection);
+								HighlightSelection (18, 1, menu_selection);
 
 								if (menu_selection > -1) {
 									if (menu_selection == 15 || menu_selection == 17) {
@@ -423,14 +423,14 @@ namespace Crossfire
 				if (menu_selection == 12) {
 					menu_selection = 13;
 					SetGridSelect (menu_selection);
-					HighlightSelection (UNLOCKS_MAX + 7, 1, menu_selection);
+					HighlightSelection (18, 1, menu_selection);
 				}
 			}
 			else {
 				if (menu_selection == 13) {
 					menu_selection = 12;
 					SetGridSelect (menu_selection);
-					HighlightSelection (UNLOCKS_MAX + 7, 1, menu_selection);
+					HighlightSelection (18, 1, menu_selection);
 				}
 			}
 
@@ -477,7 +477,7 @@ namespace Crossfire
 							offset = Vector2.right * ((i - 1) * WS_STEP_WIDTH);
 						}
 
-						int start_wave_local = GetStartWave (mode_start) + i * grid_max_columns;
+						int start_wave_local = GetStartWave (mode_start) + i * 10;
 
 						menu_ui [i] = ui_manager[1].CreateUIElement (pos + offset, 7500, UIElementType.WAVE_ITEM, (start_wave_local - GetStartWave (mode_start) + 1).ToString ());
 						menu_rect [i] = RectButtonWave (pos + offset);
@@ -506,7 +506,7 @@ namespace Crossfire
 
 					pos.y += 90;
 
-					pos.x -= 320;
+					pos.x -= WS_STEP_WIDTH;
 
 					menu_ui [WAVE_STARTS + 0] = ui_manager[1].CreateUIElement (pos, 7500, UIElementType.DIFFICULTY_ITEM, d_name [0]);
 					if (hyper_mode) {
@@ -518,12 +518,12 @@ namespace Crossfire
 					}
 					menu_rect [WAVE_STARTS + 0] = RectButtonWave (pos);
 
-					pos.x += 320;
+					pos.x += WS_STEP_WIDTH;
 					menu_ui [WAVE_STARTS + 1] = ui_manager[1].CreateUIElement (pos, 7500, UIElementType.DIFFICULTY_ITEM, d_name [1]);
 					ui_manager[1].ui_element [menu_ui [WAVE_STARTS + 1]].display_string2 = hyper_mode ? "3X SCORE" : "2X SCORE";
 					menu_rect [WAVE_STARTS + 1] = RectButtonWave (pos);
 
-					pos.x += 320;
+					pos.x += WS_STEP_WIDTH;
 					menu_ui [WAVE_STARTS + 2] = ui_manager[1].CreateUIElement (pos, 7500, UIElementType.DIFFICULTY_ITEM, d_name [2]);
 					ui_manager[1].ui_element [menu_ui [WAVE_STARTS + 2]].display_string2 = hyper_mode ? "5X SCORE" : "3X SCORE";
 					menu_rect [WAVE_STARTS + 2] = RectButtonWave (pos);
@@ -534,7 +534,7 @@ namespace Crossfire
 
 					#endregion
 
-					pos.x -= 320;
+					pos.x -= WS_STEP_WIDTH;
 					pos.y += MENU_SPACING_SMALL;
 					starter_ui = ui_manager[1].CreateUIElement (pos, 7500, UIElementType.SMALL_POPUP, "START WITH 2 SUPERFIRE SEGMENTS - OFF");
 
@@ -655,7 +655,7 @@ namespace Crossfire
 									ui_manager[1].DestroyAll ();
 
 									// Starting Wave
-									start_wave = wave_num = GetStartWave (mode_start) + wave_start * grid_max_columns;
+									start_wave = wave_num = GetStartWave (mode_start) + wave_start * 10;
 									new_upgrades = true;
 									ach_consecutive_waves = 0;
 									next_chapter = false;

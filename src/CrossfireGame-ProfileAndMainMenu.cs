@@ -217,9 +217,7 @@ namespace Crossfire{
                         }
 
                         if (menu_selection == 0){
-                            char c;
-                            foreach(char l in Input.inputString){
-                                c = l;
+                            foreach(char c in Input.inputString){
                                 // Backspace - Remove the last character
                                 if (c == "\b"[0]){
                                     if (profile_name.Length != 0){
@@ -379,13 +377,13 @@ namespace Crossfire{
             }
         }
         public void SetGridSelect(int selection){
-            for (int j = 0; j < grid_rows; j++){
-                int k = grid_select[j*grid_max_columns];
-                int l = grid_select[j*grid_max_columns+1];
-                for (int m = k; m <= l; m++){
-                    if (selection == grid_select[j*grid_max_columns+m]){
-                        grid_select_column = m;
-                        grid_select_row = j;
+            for (int row = 0; row < grid_rows; row++){
+                int row_start = grid_select[row*grid_max_columns];
+                int row_end = grid_select[row*grid_max_columns+1];
+                for (int column = row_start; column <= row_end; column++){
+                    if (selection == grid_select[row*grid_max_columns+column]){
+                        grid_select_column = column;
+                        grid_select_row = row;
                         return;
                     }
                 }
@@ -492,10 +490,10 @@ namespace Crossfire{
                     grid_select[4] = 5;
 
                     grid_select[grid_max_columns] = 3;
-                    grid_select[UNLOCKS_MAX] = 3;
+                    grid_select[11] = 3;
 
                     grid_select[13] = 1;
-                    grid_select[X_STEPS] = 3;
+                    grid_select[20] = 3;
 
                     grid_select[21] = 3;
                     grid_select[23] = 2;
@@ -674,36 +672,36 @@ namespace Crossfire{
 
     /* Menu Code - Replace All Menu Logic with These Methods */
         public bool UpdateMenuSelectionScroll(int SCROLLS, int COUNT, int UI_LAYER, float scroll){
-            int i = -1;
+            int hovered = -1;
             if (menu_selection > -1){
                 old_menu_selection = menu_selection;
             }
-            bool flag = false;
+            bool moved_by_keys = false;
             GridSelect(UI_LAYER);
             if (menu_selection != GridSelection()){
                 menu_selection = GridSelection();
-                flag = true;
+                moved_by_keys = true;
             }
-            if (mouse_controls && !flag){
+            if (mouse_controls && !moved_by_keys){
                 Vector2 point = mouse_position - (Vector2.right * scroll);
                 for (int j = 0; j < COUNT; j++){
                     if (j < SCROLLS){
                         if (menu_rect[j].Contains(point)){
                             if (ui_manager[UI_LAYER].ui_element[menu_ui[j]].unlocked){
-                                i = j;
+                                hovered = j;
                             }
                         }
                     }
                     else{
                         if (menu_rect[j].Contains(mouse_position)){
                             if (ui_manager[UI_LAYER].ui_element[menu_ui[j]].unlocked){
-                                i = j;
+                                hovered = j;
                             }
                         }
                     }
                 }
-                if (i > -1){
-                    menu_selection = i;
+                if (hovered > -1){
+                    menu_selection = hovered;
                     SetGridSelect(menu_selection);
                     mouse_selected = true;
                 }
@@ -719,33 +717,33 @@ namespace Crossfire{
             }
         }
         public bool UpdateMenuSelection(int COUNT, int UI_LAYER){
-            int i = -1;
+            int hovered = -1;
             if (menu_selection > -1){
                 old_menu_selection = menu_selection;
             }
-            bool flag = false;
+            bool moved_by_keys = false;
             if (PressedUp()) {                
                 do{
                     menu_selection = (menu_selection + (COUNT - 1)) % COUNT;
                 }while (!ui_manager[UI_LAYER].ui_element[menu_ui[menu_selection]].unlocked);
-                flag = true;
+                moved_by_keys = true;
             }
             else if (PressedDown()){
                 do{
                     menu_selection = (menu_selection + 1) % COUNT;
                 }while (!ui_manager[UI_LAYER].ui_element[menu_ui[menu_selection]].unlocked);
-                flag = true;
+                moved_by_keys = true;
             }
-            if (mouse_controls && !flag){
+            if (mouse_controls && !moved_by_keys){
                 for (int j = 0; j < COUNT; j++){
                     if (menu_rect[j].Contains(mouse_position)){
                         if (ui_manager[UI_LAYER].ui_element[menu_ui[j]].unlocked){
-                            i = j;
+                            hovered = j;
                         }
                     }
                 }
-                if (i > -1){
-                    menu_selection = i;
+                if (hovered > -1){
+                    menu_selection = hovered;
                     mouse_selected = true;
                 }
                 else{
@@ -760,34 +758,34 @@ namespace Crossfire{
             }
         }
         public bool UpdateMenuSelectionArrows(int COUNT, int UI_LAYER) {
-            int i = -1;
+            int hovered = -1;
             if (menu_selection > -1){
                 old_menu_selection = menu_selection;
             }
-            bool flag = false;
+            bool moved_by_keys = false;
             if (Input.GetKeyDown(KeyCode.UpArrow)) {
                 do{
                     menu_selection = (menu_selection + (COUNT - 1)) % COUNT;
                 } while (!ui_manager[UI_LAYER].ui_element[menu_ui[menu_selection]].unlocked);
-                flag = true;
+                moved_by_keys = true;
             }
             else if (Input.GetKeyDown(KeyCode.DownArrow)) {
                 do{
                     menu_selection = (menu_selection + 1) % COUNT;
                 } while (!ui_manager[UI_LAYER].ui_element[menu_ui[menu_selection]].unlocked);
-                flag = true;
+                moved_by_keys = true;
             }
-            if (mouse_controls && !flag){
+            if (mouse_controls && !moved_by_keys){
 
                 for (int j = 0; j < COUNT; j++){
                     if (menu_rect[j].Contains(mouse_position)){
                         if (ui_manager[UI_LAYER].ui_element[menu_ui[j]].unlocked){
-                            i = j;
+                            hovered = j;
                         }
                     }
                 }
-                if (i > -1){
-                    menu_selection = i;
+                if (hovered > -1){
+                    menu_selection = hovered;
                     mouse_selected = true;
                 }
                 else{
@@ -802,26 +800,26 @@ namespace Crossfire{
             }
         }
         public bool UpdateMenuSelectionGrid(int COUNT, int UI_LAYER){
-            int i = -1;
+            int hovered = -1;
             if (menu_selection > -1){
                 old_menu_selection = menu_selection;
             }
-            bool flag = false;
+            bool moved_by_keys = false;
             GridSelect(UI_LAYER);
             if (menu_selection != GridSelection()){
                 menu_selection = GridSelection();
-                flag = true;
+                moved_by_keys = true;
             }
-            if (mouse_controls && !flag){
+            if (mouse_controls && !moved_by_keys){
                 for (int j = 0; j < COUNT; j++){
                     if (menu_rect[j].Contains(mouse_position)){
                         if (ui_manager[UI_LAYER].ui_element[menu_ui[j]].unlocked){
-                            i = j;
+                            hovered = j;
                         }
                     }
                 }
-                if (i > -1){
-                    menu_selection = i;
+                if (hovered > -1){
+                    menu_selection = hovered;
                     SetGridSelect(menu_selection);
                     mouse_selected = true;
                 }
@@ -845,33 +843,33 @@ namespace Crossfire{
             }
         }
         public bool UpdatePauseSelection(int COUNT, int UI_LAYER) {
-            int i = -1;
+            int hovered = -1;
             if (pause_selection > -1){
                 old_pause_selection = pause_selection;
             }
-            bool flag = false;
+            bool moved_by_keys = false;
             if (PressedUp()) {
                 do{
                     pause_selection = (pause_selection + (COUNT - 1)) % COUNT;
                 }while (!ui_manager[UI_LAYER].ui_element[menu_ui[pause_selection]].unlocked);
-                flag = true;
+                moved_by_keys = true;
             }
             else if (PressedDown()){
                 do{
                     pause_selection = (pause_selection + 1) % COUNT;
                 } while (!ui_manager[UI_LAYER].ui_element[menu_ui[pause_selection]].unlocked);
-                flag = true;
+                moved_by_keys = true;
             }
-            if (mouse_controls && !flag){
+            if (mouse_controls && !moved_by_keys){
                 for (int j = 0; j < COUNT; j++){
                     if (menu_rect[j].Contains(mouse_position)){
                         if (ui_manager[UI_LAYER].ui_element[menu_ui[j]].unlocked){
-                            i = j;
+                            hovered = j;
                         }
                     }
                 }
-                if (i > -1){
-                    pause_selection = i;
+                if (hovered > -1){
+                    pause_selection = hovered;
                     mouse_selected = true;
                 }
                 else{
@@ -886,26 +884,26 @@ namespace Crossfire{
             }
         }
         public bool UpdatePauseSelectionGrid(int COUNT, int UI_LAYER){
-            int i = -1;
+            int hovered = -1;
             if (pause_selection > -1){
                 old_pause_selection = pause_selection;
             }
-            bool flag = false;
+            bool moved_by_keys = false;
             GridSelect(UI_LAYER);
             if (pause_selection != GridSelection()){
                 pause_selection = GridSelection();
-                flag = true;
+                moved_by_keys = true;
             }
-            if (mouse_controls && !flag){
+            if (mouse_controls && !moved_by_keys){
                 for (int j = 0; j < COUNT; j++){
                     if (menu_rect[j].Contains(mouse_position)){
                         if (ui_manager[UI_LAYER].ui_element[menu_ui[j]].unlocked){
-                            i = j;
+                            hovered = j;
                         }
                     }
                 }
-                if (i > -1){
-                    pause_selection = i;
+                if (hovered > -1){
+                    pause_selection = hovered;
                     SetGridSelect(pause_selection);
                     mouse_selected = true;
                 }
