@@ -26,7 +26,7 @@ public partial class CrossfireGame {
 				}
 				if (dark_coming_soon) ui_manager[2].ui_element[menu_ui[0]].special = true;
 				position = SCREEN_CENTER - Vector2.up * 230 + Vector2.right * 280;
-				for (j=5;j<grid_max_columns;++j) {
+				for (j=5;j<10;++j) {
 					menu_ui[j] = ui_manager[2].CreateUIElement(position, 7000, UIElementType.UNLOCK, unlocks.unlock_name[j], ConvertToScore(unlocks.unlock_vp[j]));
 					ui_manager[2].ui_element[menu_ui[j]].unlocked = !unlocks.unlock_complete[j];
 					menu_rect[j] = RectButtonSmall(position);
@@ -78,11 +78,11 @@ public partial class CrossfireGame {
 						HighlightSelection(UNLOCKS_MAX, 2, menu_selection);
 						audio.PlayCueUI(33);
 					}
-					if (PressedBack()) menu_selection = grid_max_columns;
+					if (PressedBack()) menu_selection = 10;
 					if (PressedEnter() || PressedBack()) {
 						HighlightSelection(UNLOCKS_MAX, 2, menu_selection);
 						audio.PlayCueUI(35);
-						if (menu_selection == grid_max_columns) {
+						if (menu_selection == 10) {
 							sub_state = 3;
 							state_timer = 0;
 						} else if (!unlocks.unlock_complete[menu_selection]) {
@@ -376,7 +376,7 @@ public partial class CrossfireGame {
 					switch (menu_selection) {
 						case 0:
 							mouse_tilt = (mouse_tilt + 1) % 3;
-							game_manager.bloom.SetCameraCraziness((float)mouse_tilt * 0.75f, (float)mouse_tilt * 0.5f);
+							game_manager.bloom.SetCameraCraziness(mouse_tilt * 0.75f, mouse_tilt * 0.5f);
 							audio.PlayCueUI(31);
 						break;
 						case 1:
@@ -484,31 +484,31 @@ public partial class CrossfireGame {
 			break;
 		case 1:
 			float delay_time = 1.6f;
-			float delay_timeX = 0.5f;
+			float delay_time_section = 0.5f;
 			for (int i = 0;i < 5;++i) {
-				AddStoryLine(GetWorldName2(GetStartWave(i), false), delay_timeX, true, "");
+				AddStoryLine(GetWorldName2(GetStartWave(i), false), delay_time_section, true, "");
 				AddStoryLine(GetStory1(i), delay_time, false, "");
 				AddStoryLine(GetStory2(i), delay_time, false, "");
 				AddStoryLine(GetStory3(i), delay_time, false, "");
 				AddStoryLine(GetStory4(i), delay_time, false, "");
-				delay_timeX = 3.2f;
+				delay_time_section = 3.2f;
 			}
-			AddStoryLine("FINAL CHAPTER", delay_timeX, true, "");
+			AddStoryLine("FINAL CHAPTER", delay_time_section, true, "");
 			for (int i = 0;i < end_strings.Length - 1;++i) {
 				AddStoryLine(GetEndStory(i), delay_time, false, "");
 			}
-			AddStoryLine(GetEndStory(end_strings.Length - 1), delay_timeX, false, "");
-			AddStoryLine("CREDITS", delay_timeX * 2, true, "");
-			AddStoryLine("DEVELOPED BY EXAMPLE STUDIO", delay_timeX, true, "");
+			AddStoryLine(GetEndStory(end_strings.Length - 1), delay_time_section, false, "");
+			AddStoryLine("CREDITS", delay_time_section * 2, true, "");
+			AddStoryLine("DEVELOPED BY EXAMPLE STUDIO", delay_time_section, true, "");
 			AddStoryLine("ALEX MORGAN", delay_time, false, "");
-			AddStoryLine("SPECIAL THANKS", delay_timeX, true, "");
+			AddStoryLine("SPECIAL THANKS", delay_time_section, true, "");
 			AddStoryLine("SAM, JORDAN, AND RILEY", delay_time, false, "");
 			AddStoryLine("CHRIS PARKER", delay_time, false, "");
-			AddStoryLine("RAINBOW CROSSFIRE", delay_timeX, true, "");
+			AddStoryLine("RAINBOW CROSSFIRE", delay_time_section, true, "");
 			AddStoryLine("7 OR MORE ACHIEVEMENTS", delay_time, false, "");
 			AddStoryLine("PRESS R ON MAIN MENU", delay_time, false, "");
-			AddStoryLine("THANKS FOR PLAYING!", delay_timeX * 2, false, "");
-			time_delay_total += delay_timeX * 4;
+			AddStoryLine("THANKS FOR PLAYING!", delay_time_section * 2, false, "");
+			time_delay_total += delay_time_section * 4;
 			sub_state = 2;
 			break;
 		case 2:
@@ -546,10 +546,9 @@ public partial class CrossfireGame {
 
 	public void AddStoryLine(string s, float delay_time, bool major, string s2) {
 		time_delay_total += delay_time;
-		int i;
-		Vector2 position = SCREEN_CENTER;
-		i = ui_manager[1].CreateUIElement(position, 7000, (major) ? UIElementType.STORY_MAJOR : UIElementType.STORY_TEXT, s, s2);
-		ui_manager[1].ui_element[i].anim_state4 = time_delay_total;
+		int e;
+		e = ui_manager[1].CreateUIElement(SCREEN_CENTER, 7000, (major) ? UIElementType.STORY_MAJOR : UIElementType.STORY_TEXT, s, s2);
+		ui_manager[1].ui_element[e].anim_state4 = time_delay_total;
 	}
 
 	public void StoryUpdate() {

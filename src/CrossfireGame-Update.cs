@@ -119,7 +119,7 @@ namespace Crossfire
 
                     // Filter by
                     pos.y -= 5*BORDERS_THICK/2;
-                    pos.x -= STAR_RANGE_Y;
+                    pos.x -= 400.0f;
                     menu_ui[0] = ui_manager[1].CreateUIElement(pos, 8000, UIElementType.MINI_ARROW);
                     ui_manager[1].ui_element[menu_ui[0]].special2 = 0;
                     menu_rect[0] = RectButtonMini(pos);
@@ -411,13 +411,13 @@ namespace Crossfire
 
         public long GetRemainingVPUnlocks()
         {
-            long remaining_vp_unlocks = 0;
+            long remaining = 0;
 
-            for (int i = 0; i < grid_max_columns; ++i)
+            for (int i = 0; i < 10; ++i)
             {
                 if (!unlocks.unlock_coming_soon[i] && !unlocks.unlock_complete[i])
                 {
-                    remaining_vp_unlocks += unlocks.unlock_vp[i];
+                    remaining += unlocks.unlock_vp[i];
                 }
             }
 
@@ -425,11 +425,11 @@ namespace Crossfire
             {
                 if (stats[i].high_wave < 1)
                 {
-                    remaining_vp_unlocks += ((i + 1)*100);
+                    remaining += ((i + 1)*100);
                 }
             }
 
-            return remaining_vp_unlocks;
+            return remaining;
         }
 
         public void MusicPlayerUpdate()
@@ -455,15 +455,15 @@ namespace Crossfire
 
                     // Song control
                     pos.y -= 230.0f;
-                    pos.x -= STAR_RANGE_Y;
+                    pos.x -= 400.0f;
                     menu_ui[0] = ui_manager[1].CreateUIElement(pos, 7000, UIElementType.MENU_ITEM, "PREV");
                     menu_rect[0] = RectButtonSmall(pos);
 
-                    pos.x += STAR_RANGE_Y;
+                    pos.x += 400.0f;
                     menu_ui[1] = ui_manager[1].CreateUIElement(pos, 7000, UIElementType.MENU_ITEM, "PLAY");
                     menu_rect[1] = RectButtonSmall(pos);
 
-                    pos.x += STAR_RANGE_Y;
+                    pos.x += 400.0f;
                     menu_ui[2] = ui_manager[1].CreateUIElement(pos, 7000, UIElementType.MENU_ITEM, "NEXT");
                     menu_rect[2] = RectButtonSmall(pos);
 
@@ -569,7 +569,7 @@ namespace Crossfire
                             if (menu_selection == 0)
                             {
                                 mp_paused = false;
-                                mp_track = (mp_track + 9 - 1)%9;
+                                mp_track = (mp_track + AudioLayer.NUM_TRACKS - 1)%AudioLayer.NUM_TRACKS;
                                 audio.PlayMusic(mp_track, false);
                                 ui_manager[1].ui_element[menu_ui[1]].display_string = "PAUSE";
                                 ui_manager[1].ui_element[menu_ui[3]].unlocked = true;
@@ -596,7 +596,7 @@ namespace Crossfire
                             else if (menu_selection == 2)
                             {
                                 mp_paused = false;
-                                mp_track = (mp_track + 1)%9;
+                                mp_track = (mp_track + 1)%AudioLayer.NUM_TRACKS;
                                 audio.PlayMusic(mp_track, false);
                                 ui_manager[1].ui_element[menu_ui[1]].display_string = "PAUSE";
                                 ui_manager[1].ui_element[menu_ui[3]].unlocked = true;
