@@ -50,7 +50,7 @@ namespace Crossfire
         public bool dark_coming_soon;
 
         // Difficulty 0..2 (-1 until a chapter is picked), and what it changes
-        public int difficulty = 1;
+        public int difficulty = (int)Difficulty.D_NORMAL;
         public string[] d_name = { "EASY", "NORMAL", "HARDEST" };
         public int[] d_score_multiplier = { 1, 2, 3 };
         public int[] d_player_health = { 5, 4, 3 };

@@ -37,7 +37,7 @@ namespace Crossfire {
 						score_chapter = 0;
 					}
 					
-					if (hyper_mode == false && wave_num < UNLOCKS_MAX && stats[0].high_wave < UNLOCKS_MAX) {
+					if (hyper_mode == false && wave_num < 11 && stats[0].high_wave < 11) {
 						double_tap_count = 0;
 						swipe_count = 0;
 						used_warp = false;
@@ -46,7 +46,7 @@ namespace Crossfire {
 						used_super = 0;
 						wave7_hint = false;
 						tutorial_force = true;
-					} else if (wave_num >= UNLOCKS_MAX || hyper_mode == true) {
+					} else if (wave_num >= 11 || hyper_mode == true) {
 						used_super = 1;
 						tutorial_force = false;
 					}
@@ -61,8 +61,8 @@ namespace Crossfire {
 							wave_num = ((wave_num - 1) / 5) * 5 + 1;
 						}
 					} else {
-						if ((wave_num % grid_max_columns) !=1 ) {
-							wave_num = ((wave_num - 1) / grid_max_columns) * grid_max_columns + 1;
+						if ((wave_num % 10) !=1 ) {
+							wave_num = ((wave_num - 1) / 10) * 10 + 1;
 						}
 					}
 					
@@ -248,10 +248,10 @@ namespace Crossfire {
 						string vp_sz = "WAVE COMPLETE";
 						
 						if (BonusWave(wave_num)) {
-							vp_amt = grid_max_columns;	// bonus
+							vp_amt = 10;	// bonus
 							vp_sz = "BONUS WAVE COMPLETE";
 						} else if (FinalWave(wave_num)) {
-							vp_amt = X_STEPS;	// final
+							vp_amt = 20;	// final
 							vp_sz = "CHAPTER COMPLETE";
 						}
 						
@@ -364,13 +364,13 @@ namespace Crossfire {
 						if (FinalWave(wave_num - 1) == true) {
 							// Victory!
 							if (hyper_mode == true) {
-								achievements.AchieveVariety(12, GetModeNum(wave_num - 1));
+								achievements.AchieveVariety(CrossfireAchievements.ACH_VARIETY_DARK, GetModeNum(wave_num - 1));
 							} else {
-								achievements.AchieveVariety(UNLOCKS_MAX, GetModeNum(wave_num - 1));
+								achievements.AchieveVariety(CrossfireAchievements.ACH_VARIETY_NORMAL, GetModeNum(wave_num - 1));
 							}
 							
 							if (difficulty == (int)Difficulty.D_HARDEST) {
-								achievements.AchieveVariety(13, GetModeNum(wave_num - 1) + (hyper_mode == true ? 6 : 0));
+								achievements.AchieveVariety(CrossfireAchievements.ACH_VARIETY_ACE, GetModeNum(wave_num - 1) + (hyper_mode == true ? 6 : 0));
 							}
 							
 							wave_num--;

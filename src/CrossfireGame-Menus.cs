@@ -7,7 +7,7 @@ namespace Crossfire
     {
         public void PauseMenu()
         {
-            Vector2 tmp= SCREEN_CENTER;
+            Vector2 pos= SCREEN_CENTER;
             pause_timer+=FRAMETIME_ACTUAL;
 
             switch(pause_state)
@@ -16,26 +16,26 @@ namespace Crossfire
                     if(pause_hide==false)
                     {
                         overlay_victory_pulse= 1.5f;
-                        tmp-=Vector2.up*220.0f;
-                        int ui_id= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.SCREEN_TITLE, "PAUSED");
+                        pos-=Vector2.up*220.0f;
+                        int ui_id= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.SCREEN_TITLE, "PAUSED");
                         ui_manager[2].ui_element[ui_id].display_string2=GetWorldName(wave_num)+" - WAVE "+GetWaveNumName(wave_num);
                         player_manager.SaveHealth();
 
-                        tmp.y+=110.0f;
-                        menu_ui[0]= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.MEDIUM_MENU_ITEM, "RESUME");
-                        menu_rect[0]= RectButtonLarge(tmp);
+                        pos.y+=110.0f;
+                        menu_ui[0]= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.MEDIUM_MENU_ITEM, "RESUME");
+                        menu_rect[0]= RectButtonLarge(pos);
 
-                        tmp.y+= BORDERS_THICK;
-                        menu_ui[1]= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.MENU_ITEM, "OPTIONS");
-                        menu_rect[1]= RectButtonSmall(tmp);
+                        pos.y+= BORDERS_THICK;
+                        menu_ui[1]= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.MENU_ITEM, "OPTIONS");
+                        menu_rect[1]= RectButtonSmall(pos);
 
-                        tmp.y+=MENU_SPACING_SMALL;
-                        menu_ui[2]= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.MENU_ITEM, "UNLOCKS");
-                        menu_rect[2]= RectButtonSmall(tmp);
+                        pos.y+=MENU_SPACING_SMALL;
+                        menu_ui[2]= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.MENU_ITEM, "UNLOCKS");
+                        menu_rect[2]= RectButtonSmall(pos);
 
-                        tmp.y+=MENU_SPACING_SMALL;
-                        menu_ui[3]= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.MENU_ITEM, "QUIT");
-                        menu_rect[3]= RectButtonSmall(tmp);
+                        pos.y+=MENU_SPACING_SMALL;
+                        menu_ui[3]= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.MENU_ITEM, "QUIT");
+                        menu_rect[3]= RectButtonSmall(pos);
 
                         pause_selection= 0;
                         HighlightSelection(4, 2, pause_selection);
@@ -95,19 +95,19 @@ namespace Crossfire
                                 case 3:// Quit
                                     pause_state= 3;
                                     ui_manager[2].DestroyAll();
-                                    tmp.y-= MENU_SPACING_LARGE;
+                                    pos.y-= MENU_SPACING_LARGE;
                                     ui_manager[2].CreateUIElement(
-                                        tmp, 7500, UIElementType.SMALL_POPUP, "CONFIRM QUIT");
+                                        pos, 7500, UIElementType.SMALL_POPUP, "CONFIRM QUIT");
 
-                                    tmp.y+= MENU_SPACING_LARGE;
+                                    pos.y+= MENU_SPACING_LARGE;
                                     menu_ui[0]= ui_manager[2].CreateUIElement(
-                                        tmp, 7500, UIElementType.MEDIUM_MENU_ITEM, "YES");
-                                    menu_rect[0]= RectButtonLarge(tmp);
+                                        pos, 7500, UIElementType.MEDIUM_MENU_ITEM, "YES");
+                                    menu_rect[0]= RectButtonLarge(pos);
 
-                                    tmp.y+=MENU_SPACING_LARGE;
+                                    pos.y+=MENU_SPACING_LARGE;
                                     menu_ui[1]= ui_manager[2].CreateUIElement(
-                                        tmp, 7500, UIElementType.MEDIUM_MENU_ITEM, "NO");
-                                    menu_rect[1]= RectButtonLarge(tmp);
+                                        pos, 7500, UIElementType.MEDIUM_MENU_ITEM, "NO");
+                                    menu_rect[1]= RectButtonLarge(pos);
 
                                     pause_selection= 1;
                                     HighlightSelection(2, 2, pause_selection);
@@ -171,40 +171,40 @@ namespace Crossfire
         public void DeathMenu()
         {
             overlay_victory_pulse= 1.5f;
-            Vector2 tmp= SCREEN_CENTER;
+            Vector2 pos= SCREEN_CENTER;
             pause_timer+=FRAMETIME_ACTUAL;
 
             switch(pause_state)
             {
                 case 0:
-                    tmp-=Vector2.up*OO_RIGHT;
+                    pos-=Vector2.up*OO_RIGHT;
                     int ui_id= ui_manager[2].CreateUIElement(
-                        tmp, 7000, UIElementType.SCREEN_TITLE, "GAME OVER");
+                        pos, 7000, UIElementType.SCREEN_TITLE, "GAME OVER");
 
-                    tmp.y+=110.0f;
-                    ui_id= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.BIG_POPUP, ConvertToScore(score_total));
+                    pos.y+=110.0f;
+                    ui_id= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.BIG_POPUP, ConvertToScore(score_total));
                     ui_manager[2].ui_element[ui_id].display_string3="FINAL SCORE";
                     ui_manager[2].ui_element[ui_id].display_string2=
                         "BEST - "+ConvertToScore((hyper_mode)?high_score_dark:high_score_normal);
 
-                    tmp.y+=130.0f;
-                    ui_id= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.MEDIUM_POPUP, ConvertToScore(score_chapter));
+                    pos.y+=130.0f;
+                    ui_id= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.MEDIUM_POPUP, ConvertToScore(score_chapter));
                     ui_manager[2].ui_element[ui_id].display_string2=GetWorldName(wave_num)+" SCORE";
                     ui_manager[2].ui_element[ui_id].display_string3=
                         "BEST - "+ConvertToScore((hyper_mode)?stats[GetModeNum(wave_num)].high_score_hyper:stats[GetModeNum(wave_num)].high_score);
                     player_manager.SaveHealth();
 
-                    tmp.y+=110.0f;
-                    menu_ui[0]= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.MEDIUM_MENU_ITEM, "CONTINUE");
-                    menu_rect[0]= RectButtonLarge(tmp);
-                    tmp.y+=MENU_SPACING_LARGE;
+                    pos.y+=110.0f;
+                    menu_ui[0]= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.MEDIUM_MENU_ITEM, "CONTINUE");
+                    menu_rect[0]= RectButtonLarge(pos);
+                    pos.y+=MENU_SPACING_LARGE;
 
-                    menu_ui[1]= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.MEDIUM_MENU_ITEM, "RECONFIGURE");
-                    menu_rect[1]= RectButtonLarge(tmp);
-                    tmp.y+=MENU_SPACING_LARGE;
+                    menu_ui[1]= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.MEDIUM_MENU_ITEM, "RECONFIGURE");
+                    menu_rect[1]= RectButtonLarge(pos);
+                    pos.y+=MENU_SPACING_LARGE;
 
-                    menu_ui[2]= ui_manager[2].CreateUIElement(tmp, 7000, UIElementType.MEDIUM_MENU_ITEM, "QUIT");
-                    menu_rect[2]= RectButtonLarge(tmp);
+                    menu_ui[2]= ui_manager[2].CreateUIElement(pos, 7000, UIElementType.MEDIUM_MENU_ITEM, "QUIT");
+                    menu_rect[2]= RectButtonLarge(pos);
 
                     pause_selection= 0;
                     HighlightSelection(3, 2, pause_selection);
@@ -350,7 +350,7 @@ namespace Crossfire
         }
         public bool BonusWave(int wave)
         {
-            if((wave%grid_max_columns == 0) && (FinalWave(wave) == false))
+            if((wave%10 == 0) && (FinalWave(wave) == false))
                 return true;
 
             return false;
@@ -362,7 +362,7 @@ namespace Crossfire
         public bool PowerupWave(int wave)
         {
             if(hyper_mode)
-                if((wave%5 == 1) && (wave%grid_max_columns != 1))
+                if((wave%5 == 1) && (wave%10 != 1))
                     return true;
                 else
                     return false;
@@ -377,7 +377,7 @@ namespace Crossfire
         {
             if(hyper_mode)
             {
-                if(wave%grid_max_columns == 1)
+                if(wave%10 == 1)
                     return true;
 
                 return false;
@@ -411,7 +411,7 @@ namespace Crossfire
         {
             Vector2 orb_pos= Vector2.up*(ARENA_CENTER.y+Random.Range(-50.0f, 50.0f))
                 +Vector2.right*(ARENA_CENTER.x+Random.Range(-100.0f+state_timer*-200.0f,
-                                        BORDERS_THICK+state_timer*200.0f));
+                                        100.0f+state_timer*200.0f));
             int i= item_manager.CreateItem(orb_pos, ItemType.ORB, -1, -1);
             if(i >- 1)
                 item_manager.item[i].flipped=!item_manager.item[i].flipped;
@@ -435,8 +435,7 @@ namespace Crossfire
         {
             int new_color=old_color;
 
-            int mode_num= GetModeNum();
-            switch(mode_num)
+            switch(GetModeNum())
             {
                 case 0:
                     new_color=3;
@@ -555,7 +554,7 @@ namespace Crossfire
         {
             for(int i= 0; i < 512; i++)
             {
-                star_pos[i].x= ARENA_CENTER.x+Random.Range(-1500.0f, STAR_RANGE_X);
+                star_pos[i].x= ARENA_CENTER.x+Random.Range(-STAR_RANGE_X, STAR_RANGE_X);
                 star_pos[i].y= StarfieldY();
                 star_speed[i]= Random.Range(star_speed_min, star_speed_max);
             }
@@ -642,7 +641,7 @@ namespace Crossfire
 
             achievements.achievement_count= achievements.GetAchievementCount();
 
-            upgrade_screen_unlocked= (stats[0].high_wave > grid_max_columns || stats[1].high_wave > 0
+            upgrade_screen_unlocked= (stats[0].high_wave > 10 || stats[1].high_wave > 0
                 || stats[0].high_wave_hyper > 0);
 
             CompositeScoresUpdate();
@@ -663,13 +662,13 @@ namespace Crossfire
             menu_camera_offset=SCREEN_CENTER.y;
 
             button_large.x= 350.0f;
-            button_large.y= TILE_SIZE;
+            button_large.y= 40.0f;
             button_small.x= 250.0f;
             button_small.y= 32.0f;
-            button_mini.x= MENU_SPACING_SMALL;
+            button_mini.x= 80.0f;
             button_mini.y= 22.0f;
             button_wave.x= 130.0f;
-            button_wave.y= TILE_SIZE;
+            button_wave.y= 40.0f;
             button_mode.x= 220.0f;
             button_mode.y= 65.0f;
             button_upgrade.x= US_BUTTON_SIZE;
@@ -692,10 +691,10 @@ namespace Crossfire
             high_score_dark  = PlayerPrefs.GetLong(p_str+"HIGH_SCORE_DARK", high_score_dark);
             high_score_normal  = PlayerPrefs.GetLong(p_str+"HIGH_SCORE_NORMAL", high_score_normal);
 
-            for(int i= grid_max_columns - 1; i >= 0; i--)
+            for(int i= 10 - 1; i >= 0; i--)
                 unlocks.unlock_complete[i]= PlayerPrefs.GetBool(p_str+"UNLOCK"+i, unlocks.unlock_complete[i]);
 
-            for(int i= 19 - 1; i >= 0; i--)
+            for(int i= CrossfireAchievements.NUM_ACHIEVEMENTS - 1; i >= 0; i--)
             {
                 achievements.achieve_value[i]  = PlayerPrefs.GetLong(p_str+"ACH_VALUE"+i, achievements.achieve_value[i]);
                 achievements.achieve_complete[i]= PlayerPrefs.GetBool(p_str+"ACH_COMPLETE"+i, achievements.achieve_complete[i]);
@@ -718,7 +717,7 @@ namespace Crossfire
 
             // Read options
             mouse_tilt= PlayerPrefs.GetInt(p_str+"OPT_TILT", mouse_tilt);
-            game_manager.bloom.SetCameraCraziness((float)mouse_tilt*0.75f, (float)mouse_tilt*0.5f);
+            game_manager.bloom.SetCameraCraziness(mouse_tilt*0.75f, mouse_tilt*0.5f);
 
             option_sfx= PlayerPrefs.GetBool(p_str+"OPT_SOUNDFX", option_sfx);
             option_music= PlayerPrefs.GetBool(p_str+"OPT_MUSIC", option_music);
@@ -756,10 +755,10 @@ namespace Crossfire
             PlayerPrefs.SetLong(p_str+"HIGH_SCORE_DARK", high_score_dark);
             PlayerPrefs.SetLong(p_str+"HIGH_SCORE_NORMAL", high_score_normal);
 
-            for(int i= grid_max_columns - 1; i >= 0; i--)
+            for(int i= 10 - 1; i >= 0; i--)
                 PlayerPrefs.SetBool(p_str+"UNLOCK"+i, unlocks.unlock_complete[i]);
 
-            for(int i= 19 - 1; i >= 0; i--)
+            for(int i= CrossfireAchievements.NUM_ACHIEVEMENTS - 1; i >= 0; i--)
             {
                 PlayerPrefs.SetLong(p_str+"ACH_VALUE"+i, achievements.achieve_value[i]);
                 PlayerPrefs.SetBool(p_str+"ACH_COMPLETE"+i, achievements.achieve_complete[i]);
@@ -824,10 +823,10 @@ namespace Crossfire
             high_score_normal= 0;
             CompositeScoresUpdate();
 
-            for(int i= grid_max_columns - 1; i >= 0; i--)
+            for(int i= 10 - 1; i >= 0; i--)
                 unlocks.unlock_complete[i]= false;
 
-            for(int i= 19 - 1; i >= 0; i--)
+            for(int i= CrossfireAchievements.NUM_ACHIEVEMENTS - 1; i >= 0; i--)
             {
                 achievements.achieve_value[i]  = 0;
                 achievements.achieve_complete[i]= false;
@@ -854,10 +853,10 @@ namespace Crossfire
             }
             else
             {
-                int tmp= profile_current;
+                int saved_profile= profile_current;
                 profile_current=p_id;
                 SaveStats();
-                profile_current=tmp;
+                profile_current=saved_profile;
             }
 
             PlayerPrefs.Flush();

@@ -73,19 +73,19 @@ namespace Crossfire
 					if(pause_timer > 1f){
 
 						// check mouse
-						int temp = -1;
+						int hovered = -1;
 						if(mouse_controls){
 							for(int i = 0; i < MAX_UPGRADES*5; i++)
 								if(upgrade_rect[i].Contains(mouse_position))
-									temp = i;
+									hovered = i;
 
 							for(int i = 0; i < 3; i ++)
-								if(menu_rect[i].Contains(mouse_position) && ui_manager [2].ui_element[menu_ui[i]].unlocked && temp == -1)
-									temp = MAX_UPGRADES*5 + i;
+								if(menu_rect[i].Contains(mouse_position) && ui_manager [2].ui_element[menu_ui[i]].unlocked && hovered == -1)
+									hovered = MAX_UPGRADES*5 + i;
 						}
 
-						if (temp > -1) {
-							menu_selection = temp;
+						if (hovered > -1) {
+							menu_selection = hovered;
 							if (menu_selection < MAX_UPGRADES * 5) {
 								upgrade_select = menu_selection/5;
 								upgrade_column = menu_selection%5;
@@ -244,8 +244,7 @@ namespace Crossfire
 								Player p = player_manager.player[0];
 								int old = p.upgrade[upgrade_select];
 								SetUpgradeValue(upgrade_select, upgrade_column, true);
-								int n = p.upgrade[upgrade_select];
-								if(old != n){
+								if(old != p.upgrade[upgrade_select]){
 									audio.PlayCueUI(34);
 								}
 							} else if(menu_selection == MAX_UPGRADES*5) {
@@ -411,11 +410,11 @@ namespace Crossfire
 					}
 
 					// for selection purposes
-					grid_select[0 * 10 + 0] = 3; grid_select[0 * 10 + 1] = 3; grid_select[0 * 10 + 3] = 0;			// temp +5
-					grid_select[1 * 10 + 0] = 3; grid_select[1 * 10 + 1] = 3; grid_select[1 * 10 + 3] = 1;			// temp +10
-					grid_select[2 * 10 + 0] = 3; grid_select[2 * 10 + 1] = 3; grid_select[2 * 10 + 3] = 2;			// temp +15
-					grid_select[3 * 10 + 0] = 3; grid_select[3 * 10 + 1] = 3; grid_select[3 * 10 + 3] = 3;			// permanent unlock
-					grid_select[4 * 10 + 0] = 3; grid_select[4 * 10 + 1] = 3; grid_select[4 * 10 + 3] = 4;			// back
+					grid_select[0 * grid_max_columns + 0] = 3; grid_select[0 * grid_max_columns + 1] = 3; grid_select[0 * grid_max_columns + 3] = 0;			// temp +5
+					grid_select[1 * grid_max_columns + 0] = 3; grid_select[1 * grid_max_columns + 1] = 3; grid_select[1 * grid_max_columns + 3] = 1;			// temp +10
+					grid_select[2 * grid_max_columns + 0] = 3; grid_select[2 * grid_max_columns + 1] = 3; grid_select[2 * grid_max_columns + 3] = 2;			// temp +15
+					grid_select[3 * grid_max_columns + 0] = 3; grid_select[3 * grid_max_columns + 1] = 3; grid_select[3 * grid_max_columns + 3] = 3;			// permanent unlock
+					grid_select[4 * grid_max_columns + 0] = 3; grid_select[4 * grid_max_columns + 1] = 3; grid_select[4 * grid_max_columns + 3] = 4;			// back
 					grid_rows = 5;
 					pause_selection = 4;
 
@@ -652,17 +651,17 @@ namespace Crossfire
 
 			for(int j = 0; j < MaxUpgrade(); j++){
 				if(p.upgrade_points > 0){
-					int temp = 0;
+					int num_filled = 0;
 					for(int i = 0; i < MAX_UPGRADES; i ++){
 						if(p.upgrade[i] ==  j){
 							p.UpgradeAdd(i);
 						}
 
 						if(p.upgrade[i] > j)
-							temp++;
+							num_filled++;
 					}
 
-					if(temp < MAX_UPGRADES)
+					if(num_filled < MAX_UPGRADES)
 						return;							// break out...
 				}
 			}
@@ -685,13 +684,11 @@ namespace Crossfire
 		}
 
 		public bool AddUpgradePoint(int p, int u){
-			Player player = player_manager.player [p];
-			return(player.UpgradeAdd (u));
+			return(player_manager.player [p].UpgradeAdd (u));
 		}
 
 		public bool RemoveUpgradePoint(int p, int u){
-			Player player = player_manager.player [p];
-			return(player.UpgradeRemove (u));
+			return(player_manager.player [p].UpgradeRemove (u));
 		}		
 
 		public int MaxUpgrade(){
@@ -714,36 +711,36 @@ namespace Crossfire
 			// see if we unlocked any new wave start selections
 			int before_num;
 			int after_num;
-			int temp = -1;
+			int popup = -1;
 			Vector2 position = SCREEN_CENTER;
-			int h = GetModeNum();
+			int mode_num = GetModeNum();
 			if(hyper_mode){
-				before_num = stats[h].high_wave_hyper;
-				stats[h].high_wave_hyper = Mathf.Max(stats[h].high_wave_hyper, wave_num);
-				after_num = stats[h].high_wave_hyper;
+				before_num = stats[mode_num].high_wave_hyper;
+				stats[mode_num].high_wave_hyper = Mathf.Max(stats[mode_num].high_wave_hyper, wave_num);
+				after_num = stats[mode_num].high_wave_hyper;
 			} else {
-				before_num = stats[h].high_wave;
-				stats[h].high_wave  = Mathf.Max(stats[h].high_wave, wave_num);
-				after_num = stats[h].high_wave;
+				before_num = stats[mode_num].high_wave;
+				stats[mode_num].high_wave  = Mathf.Max(stats[mode_num].high_wave, wave_num);
+				after_num = stats[mode_num].high_wave;
 			}
 
 			if(before_num != after_num){
 				switch(GetWaveNumConverted(after_num))
 				{
 				case 1:
-					temp = ui_manager[1].CreateUIElement(position, 7000, UIElementType.MEDIUM_POPUP, "WAVE 1 START UNLOCKED", GetWorldName(wave_num));
+					popup = ui_manager[1].CreateUIElement(position, 7000, UIElementType.MEDIUM_POPUP, "WAVE 1 START UNLOCKED", GetWorldName(wave_num));
 					break;
 				case 11:
-					temp = ui_manager[1].CreateUIElement(position, 7000, UIElementType.MEDIUM_POPUP, "WAVE 11 START UNLOCKED", GetWorldName(wave_num));
+					popup = ui_manager[1].CreateUIElement(position, 7000, UIElementType.MEDIUM_POPUP, "WAVE 11 START UNLOCKED", GetWorldName(wave_num));
 					break;
 				case 21:
-					temp = ui_manager[1].CreateUIElement(position, 7000, UIElementType.MEDIUM_POPUP, "WAVE 21 START UNLOCKED", GetWorldName(wave_num));
+					popup = ui_manager[1].CreateUIElement(position, 7000, UIElementType.MEDIUM_POPUP, "WAVE 21 START UNLOCKED", GetWorldName(wave_num));
 					break;
 				}
 
 
 			}
-			if(temp > -1) ui_manager[1].ui_element[temp].death_timer = 2.5f;
+			if(popup > -1) ui_manager[1].ui_element[popup].death_timer = 2.5f;
 		}
 	}
 }
