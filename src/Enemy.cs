@@ -102,8 +102,8 @@ namespace Crossfire {
 
 			flash = 0.0f;
 
-			pulse_offset = ((float)c / 12.0f) * CrossfireGame.TWO_PI;
-			c_hue_offset = ((float)c / 12.0f - 0.45f) * CrossfireGame.TWO_PI;
+			pulse_offset = ((float)c / RowManager.COLUMNS) * CrossfireGame.TWO_PI;
+			c_hue_offset = ((float)c / RowManager.COLUMNS - 0.45f) * CrossfireGame.TWO_PI;
 			pulse_out = 0.0f;
 
 			scale.x = 0.3f;
@@ -713,15 +713,15 @@ namespace Crossfire {
 						game.audio.PlayCue((int)CROSSFIRE_SOUNDS.ENEMY_SPAWN, position);
 					}
 
-					Vector2 m_pos_off = Vector2.up * 45.0f;
-					m_pos_off.x += 4.0f;
+					Vector2 streak_scale = Vector2.up * 45.0f;
+					streak_scale.x += 4.0f;
 					
-					Vector2 vec_to_pos = Vector2.zero;
-					vec_to_pos.x = -0.04f;
-					vec_to_pos.y = -1.0f;
+					Vector2 streak_growth = Vector2.zero;
+					streak_growth.x = -0.04f;
+					streak_growth.y = -1.0f;
 
-					game.particle_manager.CreateParticleStreaks(9, position, 30, 40, game.slow_frametime ? 4 : 6, CrossfireGame.THREE_HALVES_PI, m_pos_off, vec_to_pos, 0.5f, 1.5f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.2f, 1.6f);
-					game.particle_manager.CreateParticleStreaks(9, position, 30, 40, game.slow_frametime ? 4 : 6, CrossfireGame.HALF_PI, m_pos_off, vec_to_pos, 0.5f, 1.5f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.2f, 1.6f);
+					game.particle_manager.CreateParticleStreaks(9, position, 30, 40, game.slow_frametime ? 4 : 6, CrossfireGame.THREE_HALVES_PI, streak_scale, streak_growth, 0.5f, 1.5f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.2f, 1.6f);
+					game.particle_manager.CreateParticleStreaks(9, position, 30, 40, game.slow_frametime ? 4 : 6, CrossfireGame.HALF_PI, streak_scale, streak_growth, 0.5f, 1.5f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.2f, 1.6f);
 				}
 				else
 				{
@@ -736,15 +736,15 @@ namespace Crossfire {
 						game.audio.PlayCue((int)CROSSFIRE_SOUNDS.ENEMY_SPAWN, position);
 					}
 
-					Vector2 pos_off = Vector2.up * 40.0f;
-					pos_off.x += 3.5f;
+					Vector2 streak_scale = Vector2.up * 40.0f;
+					streak_scale.x += 3.5f;
 
-					Vector2 vec_to_pos = Vector2.zero;
-					vec_to_pos.x = -0.04f;
-					vec_to_pos.y = -1.0f;
+					Vector2 streak_growth = Vector2.zero;
+					streak_growth.x = -0.04f;
+					streak_growth.y = -1.0f;
 
-					game.particle_manager.CreateParticleStreaks(9, position, 15, 20, game.slow_frametime ? 2 : 4, CrossfireGame.THREE_HALVES_PI, pos_off, vec_to_pos, 0.5f, 1.0f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.0f);
-					game.particle_manager.CreateParticleStreaks(9, position, 15, 20, game.slow_frametime ? 2 : 4, CrossfireGame.HALF_PI, pos_off, vec_to_pos, 0.5f, 1.0f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.0f);
+					game.particle_manager.CreateParticleStreaks(9, position, 15, 20, game.slow_frametime ? 2 : 4, CrossfireGame.THREE_HALVES_PI, streak_scale, streak_growth, 0.5f, 1.0f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.0f);
+					game.particle_manager.CreateParticleStreaks(9, position, 15, 20, game.slow_frametime ? 2 : 4, CrossfireGame.HALF_PI, streak_scale, streak_growth, 0.5f, 1.0f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.0f);
 				}
 			}
 		}
@@ -830,14 +830,14 @@ namespace Crossfire {
 					}
 					else if (orb_count > 1)
 					{
-						Vector2 orb_tri_offset = Vector2.zero;
-						float orb_tri_base_angle = UnityEngine.Random.Range(0, CrossfireGame.TWO_PI);
+						Vector2 orb_offset = Vector2.zero;
+						float orb_base_angle = UnityEngine.Random.Range(0, CrossfireGame.TWO_PI);
 
 						for (int i = 0; i < orb_count; i++)
 						{
-							orb_tri_offset = 10 * game.AngleToVector(orb_tri_base_angle + i * (CrossfireGame.TWO_PI / (float)orb_count));
+							orb_offset = 10 * game.AngleToVector(orb_base_angle + i * (CrossfireGame.TWO_PI / orb_count));
 
-							game.item_manager.CreateItem(position + orb_tri_offset, ItemType.ORB, -1, -1);
+							game.item_manager.CreateItem(position + orb_offset, ItemType.ORB, -1, -1);
 						}
 					}
 
@@ -922,40 +922,40 @@ namespace Crossfire {
 
 					if (type == EnemyType.MINE)
 					{
-						float step_rot = UnityEngine.Random.Range(0, CrossfireGame.PI / 4);
+						float start_rot = UnityEngine.Random.Range(0, CrossfireGame.PI / 4);
 
 						if (!alternate)
 						{
-							step_rot += CrossfireGame.HALF_PI + (3 - game.difficulty) * (Mathf.PI / 4.0f) * 0.25f;
+							start_rot += CrossfireGame.HALF_PI + (3 - game.difficulty) * (Mathf.PI / 4.0f) * 0.25f;
 						}
 						else
 						{
-							step_rot -= CrossfireGame.HALF_PI - (3 - game.difficulty) * (Mathf.PI / 4.0f) * 0.25f;
+							start_rot -= CrossfireGame.HALF_PI - (3 - game.difficulty) * (Mathf.PI / 4.0f) * 0.25f;
 						}
 
 						for (int i = 0; i < (4 + game.difficulty); i++)
 						{
-							game.projectile_manager.CreateEnemyProjectile(position, step_rot + (i * 0.5f * (CrossfireGame.PI / 4)), true, 3.5f, c_hue, c_spread, c_saturation, -0.05f);
+							game.projectile_manager.CreateEnemyProjectile(position, start_rot + (i * 0.5f * (CrossfireGame.PI / 4)), true, 3.5f, c_hue, c_spread, c_saturation, -0.05f);
 						}
 					}
 					
 					if (type == EnemyType.MEGABLOCKER)
 					{
-						float step_rot = UnityEngine.Random.Range(0, CrossfireGame.PI / 4);
+						float start_rot = UnityEngine.Random.Range(0, CrossfireGame.PI / 4);
 
 						if (!alternate)
 						{
-							step_rot += CrossfireGame.HALF_PI + (3 - game.difficulty) * (Mathf.PI / 4.0f) * 0.25f;
+							start_rot += CrossfireGame.HALF_PI + (3 - game.difficulty) * (Mathf.PI / 4.0f) * 0.25f;
 						}
 						else
 						{
-							step_rot -= CrossfireGame.HALF_PI - (3 - game.difficulty) * (Mathf.PI / 4.0f) * 0.25f;
+							start_rot -= CrossfireGame.HALF_PI - (3 - game.difficulty) * (Mathf.PI / 4.0f) * 0.25f;
 						}
 
 						for (int i = 0; i < (4 + game.difficulty); i++)
 						{
-							game.projectile_manager.CreateEnemyProjectile(position, step_rot + (i * 0.5f * (CrossfireGame.PI / 4)) + UnityEngine.Random.Range(-0.2f, 0.2f), true, 3, c_hue, c_spread, c_saturation, -0.05f);
-							game.projectile_manager.CreateEnemyProjectile(position, step_rot + (i * 0.5f * (CrossfireGame.PI / 4)) + UnityEngine.Random.Range(-0.2f, 0.2f), true, 5, c_hue, c_spread, c_saturation, -0.1f);
+							game.projectile_manager.CreateEnemyProjectile(position, start_rot + (i * 0.5f * (CrossfireGame.PI / 4)) + UnityEngine.Random.Range(-0.2f, 0.2f), true, 3, c_hue, c_spread, c_saturation, -0.05f);
+							game.projectile_manager.CreateEnemyProjectile(position, start_rot + (i * 0.5f * (CrossfireGame.PI / 4)) + UnityEngine.Random.Range(-0.2f, 0.2f), true, 5, c_hue, c_spread, c_saturation, -0.1f);
 						}
 					}
 					else if (type == EnemyType.UFO1 || type == EnemyType.UFO2)
@@ -1242,13 +1242,13 @@ namespace Crossfire {
 					{
 						if (retaliate)
 						{
-							float speed = UnityEngine.Random.Range(4f, 6.5f);
+							float shot_speed = UnityEngine.Random.Range(4f, 6.5f);
 
-							game.projectile_manager.CreateEnemyProjectile(position - Vector2.right * 40f + Vector2.up * 40, rotation + CrossfireGame.HALF_PI * 0.5f, false, speed, c_hue, c_spread, c_saturation, 0.1f);
-							game.projectile_manager.CreateEnemyProjectile(position - Vector2.one * 40, rotation + CrossfireGame.PI - CrossfireGame.HALF_PI * 0.5f, false, speed, c_hue, c_spread, c_saturation, 0.1f);
+							game.projectile_manager.CreateEnemyProjectile(position - Vector2.right * 40f + Vector2.up * 40, rotation + CrossfireGame.HALF_PI * 0.5f, false, shot_speed, c_hue, c_spread, c_saturation, 0.1f);
+							game.projectile_manager.CreateEnemyProjectile(position - Vector2.one * 40, rotation + CrossfireGame.PI - CrossfireGame.HALF_PI * 0.5f, false, shot_speed, c_hue, c_spread, c_saturation, 0.1f);
 
-							game.projectile_manager.CreateEnemyProjectile(position + Vector2.one * 40, rotation - CrossfireGame.HALF_PI * 0.5f, false, speed, c_hue, c_spread, c_saturation, 0.1f);
-							game.projectile_manager.CreateEnemyProjectile(position + Vector2.right * 40f - Vector2.up * 40, rotation + CrossfireGame.PI + CrossfireGame.HALF_PI * 0.5f, false, speed, c_hue, c_spread, c_saturation, 0.1f);
+							game.projectile_manager.CreateEnemyProjectile(position + Vector2.one * 40, rotation - CrossfireGame.HALF_PI * 0.5f, false, shot_speed, c_hue, c_spread, c_saturation, 0.1f);
+							game.projectile_manager.CreateEnemyProjectile(position + Vector2.right * 40f - Vector2.up * 40, rotation + CrossfireGame.PI + CrossfireGame.HALF_PI * 0.5f, false, shot_speed, c_hue, c_spread, c_saturation, 0.1f);
 
 							refire = UnityEngine.Random.Range(15f, 20f);
 
@@ -1381,13 +1381,13 @@ namespace Crossfire {
 				{
 					int open_count = 0;
 
-					int pos = 0;
+					int occupant = 0;
 
-					for (int i = 0; i < 12; i++)
+					for (int i = 0; i < RowManager.COLUMNS; i++)
 					{
-						pos = game.row_manager.row_enemy[row, i];
+						occupant = game.row_manager.row_enemy[row, i];
 
-						if (pos < 0 || !game.enemy_manager.enemy[pos].alive)
+						if (occupant < 0 || !game.enemy_manager.enemy[occupant].alive)
 						{
 							dest_col[open_count] = i;
 
@@ -1414,19 +1414,19 @@ namespace Crossfire {
 
 					game.particle_manager.CreateParticlePulse(texture_index, position, Vector2.zero, 0.0f, 0.0f, rotation, 0.0f, scale * 1.13f, Vector2.zero, this.c_hue - 0.1f, this.c_hue + 0.1f, 1f, 0.8f, 3f);
 
-					Vector2 pos_off = Vector2.up * 35f;
-					pos_off.x += 3.0f;
+					Vector2 streak_scale = Vector2.up * 35f;
+					streak_scale.x += 3.0f;
 
-					Vector2 vec_to_pos = Vector2.zero;
-					vec_to_pos.x = -0.04f;
-					vec_to_pos.y = -1.0f;
+					Vector2 streak_growth = Vector2.zero;
+					streak_growth.x = -0.04f;
+					streak_growth.y = -1.0f;
 
-					game.particle_manager.CreateParticleStreaks(9, position, 20, 20, game.slow_frametime ? 2 : 3, CrossfireGame.HALF_PI, pos_off, vec_to_pos, 1.5f, 3.5f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.5f);
-					game.particle_manager.CreateParticleStreaks(9, position, 20, 20, game.slow_frametime ? 2 : 3, CrossfireGame.THREE_HALVES_PI, pos_off, vec_to_pos, 1.5f, 3.5f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.5f);
+					game.particle_manager.CreateParticleStreaks(9, position, 20, 20, game.slow_frametime ? 2 : 3, CrossfireGame.HALF_PI, streak_scale, streak_growth, 1.5f, 3.5f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.5f);
+					game.particle_manager.CreateParticleStreaks(9, position, 20, 20, game.slow_frametime ? 2 : 3, CrossfireGame.THREE_HALVES_PI, streak_scale, streak_growth, 1.5f, 3.5f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.5f);
 
-					pos_off.y = 45f;
+					streak_scale.y = 45f;
 
-					game.particle_manager.CreateParticleStreaks(9, position, 10, 20, (game.slow_frametime ? 1 : 3), CrossfireGame.HALF_PI, pos_off, vec_to_pos, 0f, 0f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.0f);
+					game.particle_manager.CreateParticleStreaks(9, position, 10, 20, (game.slow_frametime ? 1 : 3), CrossfireGame.HALF_PI, streak_scale, streak_growth, 0f, 0f, 0.005f, c_hue - 0.08f, c_hue + 0.08f, 0.8f, 1.5f, 1.5f, 2.0f);
 
 					if (game.sound_warp < 1)
 					{
@@ -1547,7 +1547,7 @@ namespace Crossfire {
 
 					offset += Mathf.Sqrt(thick - d) * 4;
 
-					beam_hit_pos = (up ? (45f + offset) : (675f - offset));
+					beam_hit_pos = (up ? (45f + offset) : (CrossfireGame.ARENA_BOTTOM - offset));
 
 					if (p.shield_timer <= 0)
 					{
@@ -1558,7 +1558,7 @@ namespace Crossfire {
 
 			if (!collided)
 			{
-				beam_hit_pos = (up ? 45 : 675);
+				beam_hit_pos = (up ? 45 : CrossfireGame.ARENA_BOTTOM);
 			}
 		}
 

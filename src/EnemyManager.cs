@@ -61,13 +61,13 @@ namespace Crossfire {
 
 		public void Update()
 		{
-			bool generator = false;
+			bool generator_alive = false;
 
 			for (int i = 0; i < MAX_ENEMIES; i++)
 			{
 				if (enemy[i].alive && IsGenerator(enemy[i].type))
 				{
-					generator = true;
+					generator_alive = true;
 				}
 			}
 
@@ -76,7 +76,7 @@ namespace Crossfire {
 				if (enemy[i].alive)
 				{
 					// a living generator shields the other grid enemies
-					enemy[i].super = generator && enemy[i].locked && !IsGenerator(enemy[i].type);
+					enemy[i].super = generator_alive && enemy[i].locked && !IsGenerator(enemy[i].type);
 
 					enemy[i].Update();
 

@@ -55,8 +55,7 @@ namespace Crossfire
             shake = Mathf.Max(0f, shake - SHAKE_FADE * CrossfireGame.FRAMETIME_ACTUAL);
             if (shake > 0f)
             {
-                float a = Random.Range(0f, CrossfireGame.TWO_PI);
-                shake_offset = game.AngleToVector(a) * (shake * SHAKE_PIXELS * Random.Range(0.5f, 1f));
+                shake_offset = game.AngleToVector(Random.Range(0f, CrossfireGame.TWO_PI)) * (shake * SHAKE_PIXELS * Random.Range(0.5f, 1f));
             }
             else
             {
