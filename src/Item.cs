@@ -47,7 +47,7 @@ public class Item : EntityBase {
 				case ItemType.POWERUP_BOMB:
 				case ItemType.POWERUP_ORB:
 				case ItemType.POWERUP_SHIELD:
-					game.achievements.AchieveVariety(2, (int)type - 1);
+					game.achievements.AchieveVariety(CrossfireAchievements.ACH_VARIETY_POWERUP, (int)type - 1);
 					alive = false;
 
 					game.particle_manager.CreateParticlePulse(texture_index, position, Vector2.zero, 0, 0, 0, 0, scale * 0.9f, Vector2.one * 0.5f, hue_min, hue_max, 0.75f, 0.8f, 1f);
@@ -59,11 +59,11 @@ public class Item : EntityBase {
 						game.player_manager.player[p].meter_flash = 1;
 						game.audio.PlayCue(23, position);
 						float particle_seed_dist = 8;
-						float speed = 0.2f;
-						game.particle_manager.CreateParticlePulse(8, position + Vector2.right * particle_seed_dist, Vector2.right, speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
-						game.particle_manager.CreateParticlePulse(8, position + Vector2.right * -particle_seed_dist, -Vector2.right, speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
-						game.particle_manager.CreateParticlePulse(8, position + Vector2.up * particle_seed_dist, Vector2.up, speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
-						game.particle_manager.CreateParticlePulse(8, position + Vector2.up * -particle_seed_dist, -Vector2.up, speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
+						float particle_seed_speed = 0.2f;
+						game.particle_manager.CreateParticlePulse(8, position + Vector2.right * particle_seed_dist, Vector2.right, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
+						game.particle_manager.CreateParticlePulse(8, position + Vector2.right * -particle_seed_dist, -Vector2.right, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
+						game.particle_manager.CreateParticlePulse(8, position + Vector2.up * particle_seed_dist, Vector2.up, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
+						game.particle_manager.CreateParticlePulse(8, position + Vector2.up * -particle_seed_dist, -Vector2.up, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
 
 						game.particle_manager.CreateDotPulse(25, position, 60, 0.5f, 3f, 0.002f, Vector2.one * 10, -0.06f, -0.08f, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
 						game.particle_manager.CreateDotPulse(25, position, 20, 0.25f, 1f, 0.002f, Vector2.one * 12, -0.06f, -0.08f, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
@@ -72,25 +72,25 @@ public class Item : EntityBase {
 						game.ach_slowdown_kills = 0;
 						game.audio.PlayCue(22, position);
 
-						float particle_seed_dist = 0.1f;
-						float particle_seed_v = 0.003f;
-						Vector2 cone_min_v = Vector2.right * 4 + Vector2.up * 14;
-						Vector2 cone_max_v = Vector2.right * 0.05f + Vector2.up * 0.8f;
+						float particle_seed_speed = 0.1f;
+						float particle_seed_friction = 0.003f;
+						Vector2 burst_scale = Vector2.right * 4 + Vector2.up * 14;
+						Vector2 burst_growth = Vector2.right * 0.05f + Vector2.up * 0.8f;
 
 						// side shots
-						game.particle_manager.CreateParticlePulse(9, position + Vector2.right * 4, Vector2.right, particle_seed_dist * 1, particle_seed_v, 0, 0, cone_min_v, cone_max_v, hue_min, hue_max, 0.7f, 0.8f, 0.4f);
-						game.particle_manager.CreateParticlePulse(9, position + Vector2.right * 12, Vector2.right, particle_seed_dist * 1, particle_seed_v, 0, 0, cone_min_v, cone_max_v, hue_min, hue_max, 0.7f, 0.8f, 0.4f);
-						game.particle_manager.CreateParticlePulse(9, position + Vector2.right * -4, -Vector2.right, particle_seed_dist * 1, particle_seed_v, 0, 0, cone_min_v, cone_max_v, hue_min, hue_max, 0.7f, 0.8f, 0.4f);
-						game.particle_manager.CreateParticlePulse(9, position + Vector2.right * -12, -Vector2.right, particle_seed_dist * 1, particle_seed_v, 0, 0, cone_min_v, cone_max_v, hue_min, hue_max, 0.7f, 0.8f, 0.4f);
+						game.particle_manager.CreateParticlePulse(9, position + Vector2.right * 4, Vector2.right, particle_seed_speed * 1, particle_seed_friction, 0, 0, burst_scale, burst_growth, hue_min, hue_max, 0.7f, 0.8f, 0.4f);
+						game.particle_manager.CreateParticlePulse(9, position + Vector2.right * 12, Vector2.right, particle_seed_speed * 1, particle_seed_friction, 0, 0, burst_scale, burst_growth, hue_min, hue_max, 0.7f, 0.8f, 0.4f);
+						game.particle_manager.CreateParticlePulse(9, position + Vector2.right * -4, -Vector2.right, particle_seed_speed * 1, particle_seed_friction, 0, 0, burst_scale, burst_growth, hue_min, hue_max, 0.7f, 0.8f, 0.4f);
+						game.particle_manager.CreateParticlePulse(9, position + Vector2.right * -12, -Vector2.right, particle_seed_speed * 1, particle_seed_friction, 0, 0, burst_scale, burst_growth, hue_min, hue_max, 0.7f, 0.8f, 0.4f);
 
-						cone_min_v.x = 4;
-						cone_min_v.y = 45;
-						cone_max_v.x = -0.02f;
-						cone_max_v.y = -0.2f;
+						burst_scale.x = 4;
+						burst_scale.y = 45;
+						burst_growth.x = -0.02f;
+						burst_growth.y = -0.2f;
 
 						// sparks/pulses
-						game.particle_manager.CreatePulseBurst(21, position, 40, 3.5f, 4.5f, 0.009f, cone_min_v, cone_max_v, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
-						game.particle_manager.CreatePulseBurst(21, position, 40, 1.5f, 4f, 0.008f, cone_min_v, cone_max_v * 0.8f, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
+						game.particle_manager.CreatePulseBurst(21, position, 40, 3.5f, 4.5f, 0.009f, burst_scale, burst_growth, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
+						game.particle_manager.CreatePulseBurst(21, position, 40, 1.5f, 4f, 0.008f, burst_scale, burst_growth * 0.8f, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
 					} else {
 						// shield powerup
 						game.player_manager.player[p].StartShieldTimer();
@@ -223,7 +223,7 @@ public class Item : EntityBase {
 			alpha = Mathf.Min(1, alpha + CrossfireGame.FRAMETIME_ACTUAL * fade_speed);
 		}
 		
-		float flip_offset;
+		float scale_wobble;
 
 		switch(type) {
 			case ItemType.ORB:
@@ -274,8 +274,8 @@ public class Item : EntityBase {
 
 				// wavy movement
 				timer = (timer + 0.1f * CrossfireGame.FRAMETIME_RATIO) % (Mathf.PI * 2);
-				flip_offset = Mathf.Sin(timer) * 1.5f;
-				scale.x = scale.y = 13 + flip_offset;
+				scale_wobble = Mathf.Sin(timer) * 1.5f;
+				scale.x = scale.y = 13 + scale_wobble;
 				break;
 
 			case ItemType.POWERUP_BOMB:
@@ -291,8 +291,8 @@ public class Item : EntityBase {
 				}
 
 				timer = (timer + 0.08f * CrossfireGame.FRAMETIME_RATIO) % (Mathf.PI * 2);
-				flip_offset = Mathf.Sin(timer) * 2f;
-				scale.x = scale.y = POWERUP_SIZE + flip_offset;
+				scale_wobble = Mathf.Sin(timer) * 2f;
+				scale.x = scale.y = POWERUP_SIZE + scale_wobble;
 				break;
 		}
 
@@ -305,16 +305,16 @@ public class Item : EntityBase {
 	// collide with players /////////////////////////////////////////////////////////////
 	public void CollideWithPlayers() {
 		Vector2 dis = Vector2.zero;
-		float size_ratio;
+		float dist_sq;
 
 		float locked_size_ratio = locked ? 0.25f : 1f;
 
 		for(int p = 0; p < 1; p ++) {
 			if(game.player_manager.player[p].alive && game.player_manager.player[p].alpha > 0) {
 				dis = game.player_manager.player[p].position - position;
-				size_ratio = dis.sqrMagnitude;
-				if(size_ratio < (size + game.player_manager.player[p].size) * (size + game.player_manager.player[p].size) * game.player_manager.player[p].attraction || attract_player == p) {
-					if(size_ratio < (size + game.player_manager.player[p].size) * (size + game.player_manager.player[p].size) * locked_size_ratio) {
+				dist_sq = dis.sqrMagnitude;
+				if(dist_sq < (size + game.player_manager.player[p].size) * (size + game.player_manager.player[p].size) * game.player_manager.player[p].attraction || attract_player == p) {
+					if(dist_sq < (size + game.player_manager.player[p].size) * (size + game.player_manager.player[p].size) * locked_size_ratio) {
 						// destroy item
 						if(!fade_die || type == ItemType.ORB) Destroy(p);
 					} else {
@@ -323,7 +323,7 @@ public class Item : EntityBase {
 							if(attract_player == p) {
 								// move towards player
 								closeness += 0.03f * CrossfireGame.FRAMETIME_RATIO;
-								position = position * (1 - closeness * closeness) + (Vector2) game.player_manager.player[p].position * closeness * closeness;
+								position = position * (1 - closeness * closeness) + game.player_manager.player[p].position * closeness * closeness;
 
 								if(!game.slow_frametime && closeness > next_closeness_spark) {
 									next_closeness_spark += 0.025f / ParticleManager.PARTICLES_FRACTION;

@@ -31,10 +31,10 @@ public class Player : EntityBase
     public float attraction;
 
     // Upgrades
-    public int[] upgrade = new int[10];
+    public int[] upgrade = new int[CrossfireGame.MAX_UPGRADES];
     public int upgrade_points;
     public int[] upgrade_cost = new int[40] {4,2,4,3,4,1,1,3,3,1,  5,2,5,3,5,1,1,3,3,1,  6,2,6,4,6,1,1,3,3,1,  6,2,6,5,6,1,1,3,3,1}; 
-    public string[] upgrade_string = new string[10] {"SHIP ARMOR",
+    public string[] upgrade_string = new string[CrossfireGame.MAX_UPGRADES] {"SHIP ARMOR",
                                                       "SHIP SPEED",
                                                       "NUMBER OF SHOTS",
                                                       "SHOT POWER",
@@ -108,7 +108,7 @@ public class Player : EntityBase
         {
             upgrade_points = game.GetUpgradePoints();
 
-            for (int i = 0; i < 10; i++) {
+            for (int i = 0; i < CrossfireGame.MAX_UPGRADES; i++) {
                 upgrade[i] = 0;
             }
         }
@@ -310,9 +310,7 @@ public class Player : EntityBase
             }
 
             if(ui_meter > -1) {
-                UIElement elm = game.ui_manager[1].ui_element[ui_meter];
-
-                elm.anim_state = orb_meter;
+                game.ui_manager[1].ui_element[ui_meter].anim_state = orb_meter;
             }
         }
         else {
@@ -340,9 +338,7 @@ public class Player : EntityBase
     }
 
     public int GetHealthMax() {
-        int max = game.d_player_health[game.difficulty] + upgrade[0];
-
-        return max;
+        return game.d_player_health[game.difficulty] + upgrade[0];
     }
 
     public void UpdateSuperMeter() {
@@ -398,13 +394,13 @@ public class Player : EntityBase
     }
 
     public int UpgradeCostLevel(int upgrade_slot, int level) {
-        return upgrade_cost[upgrade_slot + 10 *  level];
+        return upgrade_cost[upgrade_slot + CrossfireGame.MAX_UPGRADES *  level];
     }
 
     public int UpgradeSpent() { 
         int sum = 0;
 
-        for(int i = 0; i < 10; i++) {
+        for(int i = 0; i < CrossfireGame.MAX_UPGRADES; i++) {
             for(int j = 1; j <= upgrade[i]; j++) {
                 sum += UpgradeCostLevel(i, j - 1);
             }
@@ -464,7 +460,7 @@ public class Player : EntityBase
                 position.y = 45f + size;
             }
             else { 
-                position.y = 675f - size;
+                position.y = CrossfireGame.ARENA_BOTTOM - size;
             }
         }
         else { 
@@ -477,8 +473,8 @@ public class Player : EntityBase
                     WarpHitEffects();
                 }
             }
-            else if (position.y > 675f - size + 0.1f) { 
-                position.y = 675f - size;
+            else if (position.y > CrossfireGame.ARENA_BOTTOM - size + 0.1f) { 
+                position.y = CrossfireGame.ARENA_BOTTOM - size;
 
                 if(!flipped) { 
                     warping = false;
@@ -489,20 +485,20 @@ public class Player : EntityBase
         }
             
         bool fix_x = false;
-        float hami = position.x;
+        float clamped_x = position.x;
 
         if(position.x < 0f + size + PLAYER_SIDE_BUFFER) {
             fix_x = true;
-            hami = 0f + size + PLAYER_SIDE_BUFFER;
+            clamped_x = 0f + size + PLAYER_SIDE_BUFFER;
         }
         else if(position.x > 1280f - size - PLAYER_SIDE_BUFFER) {
             fix_x = true;
-            hami = 1280f - size - PLAYER_SIDE_BUFFER;
+            clamped_x = 1280f - size - PLAYER_SIDE_BUFFER;
         }
 
         if(fix_x) {
             movement.x = 0f;
-            position.x = hami;
+            position.x = clamped_x;
         }
     }
 
@@ -555,11 +551,11 @@ public class Player : EntityBase
             Vector2 wipe_p = position;
             wipe_p.y = CrossfireGame.ARENA_CENTER.y * 0.6f;
 
-            Vector2 size = 630f * Vector2.up;
-            size.x = 9f;
+            Vector2 wipe_scale = 630f * Vector2.up;
+            wipe_scale.x = 9f;
 				
-            game.particle_manager.CreateParticlePulse(59, wipe_p, Vector2.zero, 0, 0, rotation, 0.0f, size, Vector2.right * 3f, 0.58f, 0.68f, 0.9f, 0.8f, 2.5f);
-            game.particle_manager.CreateParticlePulse(59, wipe_p, Vector2.zero, 0, 0, rotation, 0.0f, size, Vector2.right * 1.25f, 0.58f, 0.68f, 0.8f, 0.8f, 1.9f);
+            game.particle_manager.CreateParticlePulse(59, wipe_p, Vector2.zero, 0, 0, rotation, 0.0f, wipe_scale, Vector2.right * 3f, 0.58f, 0.68f, 0.9f, 0.8f, 2.5f);
+            game.particle_manager.CreateParticlePulse(59, wipe_p, Vector2.zero, 0, 0, rotation, 0.0f, wipe_scale, Vector2.right * 1.25f, 0.58f, 0.68f, 0.8f, 0.8f, 1.9f);
 
             game.projectile_manager.WarpWipe(position.x, 70f);
             game.enemy_manager.WarpWipe(position.x, 70f);
@@ -580,8 +576,8 @@ public class Player : EntityBase
             direction = movement;
 
             if (speed > 0f) { 
-                direction.x = (float)(movement.x / speed);
-                direction.y = (float)(movement.y / speed);
+                direction.x = movement.x / speed;
+                direction.y = movement.y / speed;
             }
             else { 
                 direction.x = 0f;
@@ -654,9 +650,9 @@ public class Player : EntityBase
             mouse_scale = 1280f / Screen.width;
 
             player_mouse = Mathf.Clamp(mouse_x * mouse_scale, 0f + size + PLAYER_SIDE_BUFFER, 1280f - size - PLAYER_SIDE_BUFFER);
-            float player_in_world_space = position.x / mouse_scale;
+            float player_screen_x = position.x / mouse_scale;
 
-            mouse_gap = mouse_x - player_in_world_space;
+            mouse_gap = mouse_x - player_screen_x;
 
             accel.x = mouse_gap * 0.030f;
         }
@@ -749,9 +745,7 @@ public class Player : EntityBase
         super_refire -= CrossfireGame.FRAMETIME_ACTUAL;
 
         if(super_refire <= 0) {
-            float usage = 0f;
-
-            usage = super_usage[upgrade[7]];
+            float usage = super_usage[upgrade[7]];
 
             Vector2 offset_dir = Vector2.right * 35f;
 
@@ -813,14 +807,14 @@ public class Player : EntityBase
             
             fire.y = flipped ? 10 : -10;
 
-            float roa = -Mathf.PI / 3f;
+            float angle_offset = -Mathf.PI / 3f;
 
             for(int j = 0; j < 21; j++) {
                 if(game.rainbow_super) {
                     orb_meter_active = 0.5f + j * 0.05f;
                 }
-                game.projectile_manager.CreateProjectile(position + fire, rotation + roa, ProjectileType.PLAYER_MISSILE, player_num);
-                roa += Mathf.PI / 30f;
+                game.projectile_manager.CreateProjectile(position + fire, rotation + angle_offset, ProjectileType.PLAYER_MISSILE, player_num);
+                angle_offset += Mathf.PI / 30f;
             }
             
         }

@@ -83,8 +83,8 @@ namespace Crossfire
         /// </remarks>
         public void Destroy(bool blocked)
         {
-            Vector2 vec = Vector2.zero;
-            Vector2 vec2 = Vector2.zero;
+            Vector2 fx_scale = Vector2.zero;
+            Vector2 fx_growth = Vector2.zero;
             if (alive)
             {
                 switch (type)
@@ -97,28 +97,28 @@ namespace Crossfire
                     case ProjectileType.PLAYER_VULCAN:
                         if (!blocked)
                         {
-                            vec.x = 7;
-                            vec.y = 8;
-                            vec2.x = .4f;
-                            vec2.y = .5f;
-                            game.particle_manager.CreateParticlePulse(ParticleType.SPARK_BURST, position, Vector2.zero, 0, 0, 0, 0, vec * 1.2f, vec2 * 1.6f, hue_min - 0.1f, hue_max + 0.1f, 0.9f, 0.8f, 1.2f);
+                            fx_scale.x = 7;
+                            fx_scale.y = 8;
+                            fx_growth.x = .4f;
+                            fx_growth.y = .5f;
+                            game.particle_manager.CreateParticlePulse(ParticleType.SPARK_BURST, position, Vector2.zero, 0, 0, 0, 0, fx_scale * 1.2f, fx_growth * 1.6f, hue_min - 0.1f, hue_max + 0.1f, 0.9f, 0.8f, 1.2f);
                             // can drop another sprayer if we hayz enough particle fps
                             if (!game.slow_frametime)
                             {
-                                game.particle_manager.CreateParticlePulse(ParticleType.SPARK_IMPACT, position, Vector2.zero, 0, 0, 0, 0, vec, vec2, hue_min - 0.1f, hue_max + 0.1f, 0.7f, 0.8f, 1.0f);
+                                game.particle_manager.CreateParticlePulse(ParticleType.SPARK_IMPACT, position, Vector2.zero, 0, 0, 0, 0, fx_scale, fx_growth, hue_min - 0.1f, hue_max + 0.1f, 0.7f, 0.8f, 1.0f);
                             }
                         }
 
-                        vec.x = 3;
-                        vec.y = 60;
-                        vec2.x = -.03f;
-                        vec2.y = -1.5f;
+                        fx_scale.x = 3;
+                        fx_scale.y = 60;
+                        fx_growth.x = -.03f;
+                        fx_growth.y = -1.5f;
                         game.particle_manager.CreatePulseBurst(
                             ParticleType.BLOCK_2,
                             position,
                             blocked? 3 : 6, // if it hits an enemy it only does 3, which is less frequent than when it hits the walls.
                             4f, 4.5f, .008f,
-                            vec, vec2,
+                            fx_scale, fx_growth,
                             hue_min - .05f, hue_max + .05f, .8f, 1f, .8f, 1f
                             );
                         break;
@@ -126,17 +126,17 @@ namespace Crossfire
                     // player missile
 
                     case ProjectileType.PLAYER_MISSILE:
-                        vec.x = 8;
-                        vec.y = 8;
-                        vec2.x = .7f;
-                        vec2.y = .7f;
+                        fx_scale.x = 8;
+                        fx_scale.y = 8;
+                        fx_growth.x = .7f;
+                        fx_growth.y = .7f;
 
                         int n = game.slow_frametime ? 2 : 4;
 
-                        vec.x = 3;
-                        vec.y = 40;
-                        vec2.x = -.04f;
-                        vec2.y = -.8f;
+                        fx_scale.x = 3;
+                        fx_scale.y = 40;
+                        fx_growth.x = -.04f;
+                        fx_growth.y = -.8f;
 
                         game.particle_manager.CreateParticleStreaks(
                             ParticleType.BLOCK_2,
@@ -144,7 +144,7 @@ namespace Crossfire
                             20,
                             10,
                             n, rotation,
-                            vec, vec2,
+                            fx_scale, fx_growth,
                             2, 7, .015f,
                             hue_min - 0.08f, hue_max + 0.08f, 0.6f, 0.9f, 1f, 1.7f);
                         game.particle_manager.CreateParticleStreaks(
@@ -153,7 +153,7 @@ namespace Crossfire
                             20,
                             10,
                             n+1, rotation+3.1415926f,
-                            vec, vec2,
+                            fx_scale, fx_growth,
                             2, 7, .015f,
                             hue_min - 0.08f, hue_max + 0.08f, 0.6f, 0.9f, 1f, 1.7f);
                         break;
@@ -161,11 +161,11 @@ namespace Crossfire
                     // reduced enemy default
 
                     case ProjectileType.ENEMY_REDUCED:
-                        vec.x = 20;
-                        vec.y = 20;
-                        vec2.x = 1;
-                        vec2.y = 1;
-                        game.particle_manager.CreateParticlePulse(ParticleType.TRIANGLE_FADE_POP, position, Vector2.zero, 0, 0, 0, 0, vec, vec2, hue_min, hue_max, .5f, .8f, 2);
+                        fx_scale.x = 20;
+                        fx_scale.y = 20;
+                        fx_growth.x = 1;
+                        fx_growth.y = 1;
+                        game.particle_manager.CreateParticlePulse(ParticleType.TRIANGLE_FADE_POP, position, Vector2.zero, 0, 0, 0, 0, fx_scale, fx_growth, hue_min, hue_max, .5f, .8f, 2);
                         game.particle_manager.CreateDotPulse(
                             ParticleType.CIRCLE_FADE,
                             position,
@@ -183,17 +183,17 @@ namespace Crossfire
                     case ProjectileType.ENEMY_DEFAULT:
                         if (!blocked && !game.slow_frametime)
                         {
-                            vec.x = 35;
-                            vec.y = 12;
-                            vec2.x = .8f;
-                            vec2.y = .2f;
-                            game.particle_manager.CreateParticlePulse(ParticleType.SPARK_STREAK, position, Vector2.zero, 0, 0, 0, 0, vec, vec2, hue_min - 0.04f, hue_max + 0.04f, 0.7f, 0.8f, 1.4f);
+                            fx_scale.x = 35;
+                            fx_scale.y = 12;
+                            fx_growth.x = .8f;
+                            fx_growth.y = .2f;
+                            game.particle_manager.CreateParticlePulse(ParticleType.SPARK_STREAK, position, Vector2.zero, 0, 0, 0, 0, fx_scale, fx_growth, hue_min - 0.04f, hue_max + 0.04f, 0.7f, 0.8f, 1.4f);
                         }
-                        vec.x = 20;
-                        vec.y = 20;
-                        vec2.x = 1;
-                        vec2.y = 1;
-                        game.particle_manager.CreateParticlePulse(ParticleType.TRIANGLE_FADE_POP, position, Vector2.zero, 0, 0, 0, 0, vec, vec2, hue_min, hue_max, .5f, .8f, 2);
+                        fx_scale.x = 20;
+                        fx_scale.y = 20;
+                        fx_growth.x = 1;
+                        fx_growth.y = 1;
+                        game.particle_manager.CreateParticlePulse(ParticleType.TRIANGLE_FADE_POP, position, Vector2.zero, 0, 0, 0, 0, fx_scale, fx_growth, hue_min, hue_max, .5f, .8f, 2);
                         game.particle_manager.CreateDotPulse(
                             ParticleType.CIRCLE_FADE,
                             position,
@@ -246,7 +246,7 @@ namespace Crossfire
         /// <param name="rot">see CreateEnemyProj</param>
         /// <param name="p_num">Bullet number</param>
         /// <param name="pt">What this bullet does</param>
-        public void Create(Vector2 pos, float rot, int p_num, ProjectileType pt, int c)
+        public void Create(Vector2 pos, float rot, int p_num, ProjectileType pt, int player)
         {
             // set position
             position = pos;
@@ -290,16 +290,16 @@ namespace Crossfire
             {
                 case ProjectileType.PLAYER_VULCAN:
                     // four different ships I gotchachyu
-                    int u = game.player_manager.player[c].upgrade[6];
-                    int v = game.player_manager.player[c].upgrade[3];
+                    int speed_level = game.player_manager.player[player].upgrade[6];
+                    int power_level = game.player_manager.player[player].upgrade[3];
 
                     texture_index = 20;
 
-                    speed = shot_speed[u];
+                    speed = shot_speed[speed_level];
                     rotation = rot;
                     size = 20f;
                     scale.x = 13f;
-                    scale.y = shot_length[u]+6;
+                    scale.y = shot_length[speed_level]+6;
 
                     if (game.rainbow_shots)
                     {
@@ -311,14 +311,14 @@ namespace Crossfire
                         hue_min = 0.6f;
                         hue_max = 0.65f;
                     }
-                    saturation = 0.8f - 0.07f * v;
-                    damage = shot_power[v];
+                    saturation = 0.8f - 0.07f * power_level;
+                    damage = shot_power[power_level];
 
                     team = TeamType.PLAYER;
                     break;
 
                 case ProjectileType.PLAYER_MISSILE:
-                    v = game.player_manager.player[c].upgrade[7];
+                    power_level = game.player_manager.player[player].upgrade[7];
 
                     texture_index = 19;
 
@@ -330,7 +330,7 @@ namespace Crossfire
 
                     if (game.rainbow_super)
                     {
-                        hue_min = ((1.0f - game.player_manager.player[c].orb_meter_active) * 1.5f + (game.rainbow_super_cycle)) % 1.0f;
+                        hue_min = ((1.0f - game.player_manager.player[player].orb_meter_active) * 1.5f + (game.rainbow_super_cycle)) % 1.0f;
                         hue_max = hue_min;
                     }
                     else
@@ -338,9 +338,9 @@ namespace Crossfire
                         hue_min = 0.75f;
                         hue_max = 0.95f;
                     }
-                    saturation = 0.8f - 0.08f * v;
+                    saturation = 0.8f - 0.08f * power_level;
 
-                    damage = beam_power[v];
+                    damage = beam_power[power_level];
                     team = TeamType.PLAYER;
                     antishield = true;
                     break;
@@ -424,7 +424,7 @@ namespace Crossfire
         /// </summary>
         public void CollideWithThings()
         {
-            Vector2 vec = Vector2.zero;
+            Vector2 delta = Vector2.zero;
             float dx, dy;
             int row = 0;
            switch (team)
@@ -445,8 +445,8 @@ namespace Crossfire
                             if (Mathf.Abs(dx) < size + pcs && Mathf.Abs(dy) < size + pcs)
                             {
                                 // square for formality =/ ... but it's a circle so whatever
-                                vec = game.player_manager.player[i].position - position;
-                                if (vec.sqrMagnitude < (size + pcs) * (size + pcs))
+                                delta = game.player_manager.player[i].position - position;
+                                if (delta.sqrMagnitude < (size + pcs) * (size + pcs))
                                 {
                                         game.player_manager.player[i].ApplyDamage(); // no refactoring obv
                                         Destroy(false);
@@ -468,8 +468,8 @@ namespace Crossfire
                             if (Mathf.Abs(dx) < size + game.enemy_manager.enemy[i].size && Mathf.Abs(dy) < size + game.enemy_manager.enemy[i].size)
                             {
                                 // square for formality =/ ... but it's a circle so whatever
-                                vec = game.enemy_manager.enemy[i].position - position;
-                                if (vec.sqrMagnitude < (size + game.enemy_manager.enemy[i].size) * (size + game.enemy_manager.enemy[i].size))
+                                delta = game.enemy_manager.enemy[i].position - position;
+                                if (delta.sqrMagnitude < (size + game.enemy_manager.enemy[i].size) * (size + game.enemy_manager.enemy[i].size))
                                 {
                                     // collision. on hit double hit
 
@@ -490,8 +490,8 @@ namespace Crossfire
                                                 if (Mathf.Abs(dx) < size + game.enemy_manager.enemy[j].size && Mathf.Abs(dy) < size + game.enemy_manager.enemy[j].size)
                                                 {
                                                     // square for formality =/ ... but it's a circle so whatever
-                                                    vec = game.enemy_manager.enemy[j].position - position;
-                                                    if (vec.sqrMagnitude < (size + game.enemy_manager.enemy[j].size) * (size + game.enemy_manager.enemy[j].size))
+                                                    delta = game.enemy_manager.enemy[j].position - position;
+                                                    if (delta.sqrMagnitude < (size + game.enemy_manager.enemy[j].size) * (size + game.enemy_manager.enemy[j].size))
                                                     {
                                                         if (game.enemy_manager.enemy[j].ApplyDamage(damage, flipped, position, antishield))
                                                         {
