@@ -745,12 +745,12 @@ namespace Crossfire
                                 // Sparks are released where the beam hits.
                                 if (enemy.mega)
                                 {
-                                    particle_manager.CreateParticleStreaks(4, scale, 35f, 15f, 3, enemy.rotation + PI,
+                                    particle_manager.CreateParticleStreaks(ParticleType.CIRCLE_FADE, scale, 35f, 15f, 3, enemy.rotation + PI,
                                         Vector2.one * 8.5f, Vector2.one * -0.25f, 2f, 9f, 0.009f, 0.03f, 0.16f, 0.8f, 0.9f, 1f, 1.5f);
                                 }
                                 else
                                 {
-                                    particle_manager.CreateParticleStreaks(4, scale, 20f, 15f, 1, enemy.rotation + PI,
+                                    particle_manager.CreateParticleStreaks(ParticleType.CIRCLE_FADE, scale, 20f, 15f, 1, enemy.rotation + PI,
                                         Vector2.one * 8f, Vector2.one * -0.25f, 1f, 7f, 0.009f, 0.03f, 0.16f, 0.8f, 0.9f, 1f, 1.5f);
                                 }
                             }

@@ -847,7 +847,7 @@ namespace Crossfire {
 
 					Vector2 scale_out = Vector2.right * 1.6f + Vector2.up * 0.4f;
 
-					game.particle_manager.CreateParticlePulse(6, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale_in, scale_out, c_hue - 0.1f, c_hue + 0.1f, 0.7f, 1.2f, 1.3f);
+					game.particle_manager.CreateParticlePulse(ParticleType.SPARK_STREAK, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale_in, scale_out, c_hue - 0.1f, c_hue + 0.1f, 0.7f, 1.2f, 1.3f);
 
 					if (mega)
 					{
@@ -856,23 +856,23 @@ namespace Crossfire {
 
 						if (game.rainbow_explode)
 						{
-							game.particle_manager.CreateRainbowBurst(21, position, EnemyManager.EXP_PARTICLES2, 7.5f, 8.5f, 0.009f, scale_in, scale_out, game.NextRainbowCycle(), 0.8f, 1f, 0.2f, 0.25f);
+							game.particle_manager.CreateRainbowBurst(ParticleType.BLOCK_2, position, EnemyManager.EXP_PARTICLES2, 7.5f, 8.5f, 0.009f, scale_in, scale_out, game.NextRainbowCycle(), 0.8f, 1f, 0.2f, 0.25f);
 							game.particle_manager.CreateRainbowBurst(23, position, EnemyManager.EXP_PARTICLES2, 3.0f, 4.5f, 0.0065f, scale_in, scale_out * 0.6f, game.NextRainbowCycle(), 0.9f, 1f, 0.2f, 0.25f);
 
-							game.particle_manager.CreateRainbowDotPulse(4, position, EnemyManager.EXP_PARTICLES2, 0.1f, 2.5f, 0.002f, Vector2.one * 7.0f, -0.035f, -0.05f, game.NextRainbowCycle(), 0.8f, 1f, 0.2f, 0.25f);
-							game.particle_manager.CreateRainbowDotPulse(4, position, EnemyManager.EXP_PARTICLES3, 2.0f, 2.5f, 0.005f, Vector2.one * 7.5f, -0.035f, -0.05f, game.NextRainbowCycle(), 0.6f, 1f, 0.2f, 0.25f);
+							game.particle_manager.CreateRainbowDotPulse(ParticleType.CIRCLE_FADE, position, EnemyManager.EXP_PARTICLES2, 0.1f, 2.5f, 0.002f, Vector2.one * 7.0f, -0.035f, -0.05f, game.NextRainbowCycle(), 0.8f, 1f, 0.2f, 0.25f);
+							game.particle_manager.CreateRainbowDotPulse(ParticleType.CIRCLE_FADE, position, EnemyManager.EXP_PARTICLES3, 2.0f, 2.5f, 0.005f, Vector2.one * 7.5f, -0.035f, -0.05f, game.NextRainbowCycle(), 0.6f, 1f, 0.2f, 0.25f);
 						}
 						else
 						{
-							game.particle_manager.CreatePulseBurst(21, position, EnemyManager.EXP_PARTICLES2, 4.5f, 8.5f, 0.009f, scale_in, scale_out, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1f, 0.2f, 0.25f);
+							game.particle_manager.CreatePulseBurst(ParticleType.BLOCK_2, position, EnemyManager.EXP_PARTICLES2, 4.5f, 8.5f, 0.009f, scale_in, scale_out, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1f, 0.2f, 0.25f);
 							game.particle_manager.CreatePulseBurst(23, position, EnemyManager.EXP_PARTICLES2, 2.5f, 4.0f, 0.0065f, scale_in, scale_out * 0.5f, c_hue - 0.1f, c_hue + 0.1f, 0.9f, 1f, 0.2f, 0.25f);
 
-							game.particle_manager.CreateDotPulse(4, position, EnemyManager.EXP_PARTICLES2, 0.1f, 2.5f, 0.002f, Vector2.one * 7, -0.035f, -0.05f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1f, 0.2f, 0.25f);
-							game.particle_manager.CreateDotPulse(4, position, EnemyManager.EXP_PARTICLES3, 2.0f, 2.5f, 0.005f, Vector2.one * 7.5f, -0.035f, -0.05f, c_hue - 0.1f, c_hue + 0.1f, 0.6f, 1f, 0.2f, 0.25f);
+							game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, EnemyManager.EXP_PARTICLES2, 0.1f, 2.5f, 0.002f, Vector2.one * 7, -0.035f, -0.05f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1f, 0.2f, 0.25f);
+							game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, EnemyManager.EXP_PARTICLES3, 2.0f, 2.5f, 0.005f, Vector2.one * 7.5f, -0.035f, -0.05f, c_hue - 0.1f, c_hue + 0.1f, 0.6f, 1f, 0.2f, 0.25f);
 						}
 
-						game.particle_manager.CreateParticleStreaks(21, position, 20f, 25f, EnemyManager.EXP_PARTICLES1, CrossfireGame.HALF_PI, scale_in, scale_out * 0.8f, 3f, 15f, 0.015f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 0.9f, 0.2f, 0.25f);
-						game.particle_manager.CreateParticleStreaks(21, position, 20f, 25f, EnemyManager.EXP_PARTICLES1, CrossfireGame.THREE_HALVES_PI, scale_in, scale_out * 0.8f, 3f, 15f, 0.015f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 0.9f, 0.2f, 0.25f);
+						game.particle_manager.CreateParticleStreaks(ParticleType.BLOCK_2, position, 20f, 25f, EnemyManager.EXP_PARTICLES1, CrossfireGame.HALF_PI, scale_in, scale_out * 0.8f, 3f, 15f, 0.015f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 0.9f, 0.2f, 0.25f);
+						game.particle_manager.CreateParticleStreaks(ParticleType.BLOCK_2, position, 20f, 25f, EnemyManager.EXP_PARTICLES1, CrossfireGame.THREE_HALVES_PI, scale_in, scale_out * 0.8f, 3f, 15f, 0.015f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 0.9f, 0.2f, 0.25f);
 					
 						game.particle_manager.CreateParticlePulse(50, position, Vector2.zero, 0.0f, 0.0f, 0.0f, -0.0f, scale * 0.7f, Vector2.one * 0.8f, c_hue - 0.1f, c_hue + 0.1f, 0.85f, 1.2f, 1.2f);
 						game.particle_manager.CreateParticlePulse(50, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale * 0.8f, Vector2.one * 1.2f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1.3f, 1.25f);
@@ -891,17 +891,17 @@ namespace Crossfire {
 
 						if (game.rainbow_explode)
 						{
-							game.particle_manager.CreateRainbowBurst(21, position, EnemyManager.EXP_PARTICLES1, 3.0f, 4.5f, 0.006f, burst_scale_in, burst_scale_out * 0.7f, game.NextRainbowCycle(), 0.9f, 0.8f, 0.25f, 0.35f);
-							game.particle_manager.CreateRainbowDotPulse(4, position, EnemyManager.EXP_PARTICLES1, 0.5f, 2.5f, 0.005f, Vector2.one * 7.0f, -0.04f, -0.06f, game.NextRainbowCycle(), 0.9f, 0.8f, 0.25f, 0.35f);
+							game.particle_manager.CreateRainbowBurst(ParticleType.BLOCK_2, position, EnemyManager.EXP_PARTICLES1, 3.0f, 4.5f, 0.006f, burst_scale_in, burst_scale_out * 0.7f, game.NextRainbowCycle(), 0.9f, 0.8f, 0.25f, 0.35f);
+							game.particle_manager.CreateRainbowDotPulse(ParticleType.CIRCLE_FADE, position, EnemyManager.EXP_PARTICLES1, 0.5f, 2.5f, 0.005f, Vector2.one * 7.0f, -0.04f, -0.06f, game.NextRainbowCycle(), 0.9f, 0.8f, 0.25f, 0.35f);
 						}
 						else
 						{
 							game.particle_manager.CreatePulseBurst(23, position, EnemyManager.EXP_PARTICLES1, 3.0f, 4.5f, 0.006f, burst_scale_in, burst_scale_out * 0.7f, c_hue - 0.1f, c_hue + 0.1f, 0.9f, 0.8f, 0.25f, 0.35f);
-							game.particle_manager.CreateDotPulse(4, position, EnemyManager.EXP_PARTICLES1, 0.5f, 2.5f, 0.005f, Vector2.one * 7.0f, -0.04f, -0.06f, c_hue - 0.1f, c_hue + 0.1f, 0.7f, 1f, 0.2f, 0.3f);
+							game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, EnemyManager.EXP_PARTICLES1, 0.5f, 2.5f, 0.005f, Vector2.one * 7.0f, -0.04f, -0.06f, c_hue - 0.1f, c_hue + 0.1f, 0.7f, 1f, 0.2f, 0.3f);
 						}
 
-						game.particle_manager.CreateParticleStreaks(21, position, 20f, 15f, EnemyManager.EXP_PARTICLES2 / 2, CrossfireGame.HALF_PI, burst_scale_in, burst_scale_out, 3f, 10f, 0.015f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 0.9f, 0.2f, 0.25f);
-						game.particle_manager.CreateParticleStreaks(21, position, 20f, 15f, EnemyManager.EXP_PARTICLES2 / 2, CrossfireGame.THREE_HALVES_PI, burst_scale_in, burst_scale_out, 3f, 10f, 0.015f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 0.9f, 0.2f, 0.25f);
+						game.particle_manager.CreateParticleStreaks(ParticleType.BLOCK_2, position, 20f, 15f, EnemyManager.EXP_PARTICLES2 / 2, CrossfireGame.HALF_PI, burst_scale_in, burst_scale_out, 3f, 10f, 0.015f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 0.9f, 0.2f, 0.25f);
+						game.particle_manager.CreateParticleStreaks(ParticleType.BLOCK_2, position, 20f, 15f, EnemyManager.EXP_PARTICLES2 / 2, CrossfireGame.THREE_HALVES_PI, burst_scale_in, burst_scale_out, 3f, 10f, 0.015f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 0.9f, 0.2f, 0.25f);
 
 						game.particle_manager.CreateParticlePulse(49, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale_in * 0.9f, scale_out, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1.1f, 1.2f);
 						
@@ -986,7 +986,7 @@ namespace Crossfire {
 
 					Vector2 scale_out = Vector2.right * 1.6f + Vector2.up * 0.4f;
 
-					game.particle_manager.CreateParticlePulse(6, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale_in, scale_out, c_hue - 0.1f, c_hue + 0.1f, 0.7f, 1.2f, 1.3f);
+					game.particle_manager.CreateParticlePulse(ParticleType.SPARK_STREAK, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale_in, scale_out, c_hue - 0.1f, c_hue + 0.1f, 0.7f, 1.2f, 1.3f);
 					
 					if (mega)
 					{
@@ -994,8 +994,8 @@ namespace Crossfire {
 						game.particle_manager.CreateParticlePulse(50, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale * 0.8f, Vector2.one * 1.2f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1.3f, 1.25f);
 						game.particle_manager.CreateParticlePulse(50, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale * 0.9f, Vector2.one * 1.6f, c_hue - 0.1f, c_hue + 0.1f, 0.75f, 1.4f, 1.3f);
 
-						game.particle_manager.CreateDotPulse(4, position, EnemyManager.EXP_PARTICLES3, 0.1f, 2.5f, 0.002f, Vector2.one * 7, -0.035f, -0.05f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1f, 0.2f, 0.25f);
-						game.particle_manager.CreateDotPulse(4, position, EnemyManager.EXP_PARTICLES3, 2.0f, 2.5f, 0.005f, Vector2.one * 7.5f, -0.035f, -0.05f, c_hue - 0.1f, c_hue + 0.1f, 0.6f, 1f, 0.2f, 0.25f);
+						game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, EnemyManager.EXP_PARTICLES3, 0.1f, 2.5f, 0.002f, Vector2.one * 7, -0.035f, -0.05f, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1f, 0.2f, 0.25f);
+						game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, EnemyManager.EXP_PARTICLES3, 2.0f, 2.5f, 0.005f, Vector2.one * 7.5f, -0.035f, -0.05f, c_hue - 0.1f, c_hue + 0.1f, 0.6f, 1f, 0.2f, 0.25f);
 
 						game.camera.PlayShake(CameraShakeType.ENEMY_DESTROY, 1f);
 					}
@@ -1004,7 +1004,7 @@ namespace Crossfire {
 						game.particle_manager.CreateParticlePulse(49, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale_in * 0.9f, scale_out, c_hue - 0.1f, c_hue + 0.1f, 0.8f, 1.1f, 1.2f);
 						game.particle_manager.CreateParticlePulse(49, position, Vector2.zero, 0.0f, 0.0f, 0.0f, 0.0f, scale_in * 1.2f, scale_out * 1.5f, c_hue - 0.1f, c_hue + 0.1f, 0.85f, 1f, 1f);
 					
-						game.particle_manager.CreateDotPulse(4, position, EnemyManager.EXP_PARTICLES2, 0.5f, 2.5f, 0.005f, Vector2.one * 7.0f, -0.04f, -0.06f, c_hue - 0.1f, c_hue + 0.1f, 0.7f, 1f, 0.2f, 0.3f);
+						game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, EnemyManager.EXP_PARTICLES2, 0.5f, 2.5f, 0.005f, Vector2.one * 7.0f, -0.04f, -0.06f, c_hue - 0.1f, c_hue + 0.1f, 0.7f, 1f, 0.2f, 0.3f);
 					}
 				}
 			}

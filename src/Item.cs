@@ -52,7 +52,7 @@ public class Item : EntityBase {
 
 					game.particle_manager.CreateParticlePulse(texture_index, position, Vector2.zero, 0, 0, 0, 0, scale * 0.9f, Vector2.one * 0.5f, hue_min, hue_max, 0.75f, 0.8f, 1f);
 					game.particle_manager.CreateParticlePulse(15, position, Vector2.zero, 0, 0, 0, 0, scale, Vector2.one * 0.8f, hue_min, hue_max, 0.75f, 1f, 1.2f);
-					game.particle_manager.CreateDotPulse(4, position, 40, 0.5f, 3f, 0.005f, Vector2.one * 7.5f, -0.05f, -0.07f, hue_min, hue_max, 0.7f, 1f, 0.2f, 0.25f);
+					game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, 40, 0.5f, 3f, 0.005f, Vector2.one * 7.5f, -0.05f, -0.07f, hue_min, hue_max, 0.7f, 1f, 0.2f, 0.25f);
 
 					if (type == ItemType.POWERUP_ORB) {
 						game.player_manager.player[p].AddMaxPower();
@@ -60,10 +60,10 @@ public class Item : EntityBase {
 						game.audio.PlayCue(23, position);
 						float particle_seed_dist = 8;
 						float particle_seed_speed = 0.2f;
-						game.particle_manager.CreateParticlePulse(8, position + Vector2.right * particle_seed_dist, Vector2.right, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
-						game.particle_manager.CreateParticlePulse(8, position + Vector2.right * -particle_seed_dist, -Vector2.right, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
-						game.particle_manager.CreateParticlePulse(8, position + Vector2.up * particle_seed_dist, Vector2.up, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
-						game.particle_manager.CreateParticlePulse(8, position + Vector2.up * -particle_seed_dist, -Vector2.up, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
+						game.particle_manager.CreateParticlePulse(ParticleType.SPARK_IMPACT, position + Vector2.right * particle_seed_dist, Vector2.right, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
+						game.particle_manager.CreateParticlePulse(ParticleType.SPARK_IMPACT, position + Vector2.right * -particle_seed_dist, -Vector2.right, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
+						game.particle_manager.CreateParticlePulse(ParticleType.SPARK_IMPACT, position + Vector2.up * particle_seed_dist, Vector2.up, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
+						game.particle_manager.CreateParticlePulse(ParticleType.SPARK_IMPACT, position + Vector2.up * -particle_seed_dist, -Vector2.up, particle_seed_speed, 0.003f, 0, 0, Vector2.one * 12, Vector2.one * 0.2f, hue_min, hue_max, 0.7f, 1.1f, Random.Range(0.6f, 0.7f));
 
 						game.particle_manager.CreateDotPulse(25, position, 60, 0.5f, 3f, 0.002f, Vector2.one * 10, -0.06f, -0.08f, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
 						game.particle_manager.CreateDotPulse(25, position, 20, 0.25f, 1f, 0.002f, Vector2.one * 12, -0.06f, -0.08f, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
@@ -89,8 +89,8 @@ public class Item : EntityBase {
 						burst_growth.y = -0.2f;
 
 						// sparks/pulses
-						game.particle_manager.CreatePulseBurst(21, position, 40, 3.5f, 4.5f, 0.009f, burst_scale, burst_growth, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
-						game.particle_manager.CreatePulseBurst(21, position, 40, 1.5f, 4f, 0.008f, burst_scale, burst_growth * 0.8f, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
+						game.particle_manager.CreatePulseBurst(ParticleType.BLOCK_2, position, 40, 3.5f, 4.5f, 0.009f, burst_scale, burst_growth, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
+						game.particle_manager.CreatePulseBurst(ParticleType.BLOCK_2, position, 40, 1.5f, 4f, 0.008f, burst_scale, burst_growth * 0.8f, hue_min, hue_max, 0.7f, 1f, 0.1f, 0.125f);
 					} else {
 						// shield powerup
 						game.player_manager.player[p].StartShieldTimer();

@@ -1,5 +1,5 @@
 namespace Crossfire {
-	// Atlas slots: the particle Create methods take these where other callers pass literal texture indexes.
+	// Atlas slots of the particle textures, as the particle Create methods take them.
 	public static class ParticleType {
 		public const int SPARK_BURST = 0;
 		public const int CIRCLE_FADE = 4;

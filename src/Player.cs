@@ -186,7 +186,7 @@ public class Player : EntityBase
     }
 
     public void DamageMe() {
-        game.particle_manager.CreateDotPulse(4, position, 70, 3.5f, 5.0f, 0.005f, Vector2.one * 7, -0.035f, -0.05f, 0.55f, 0.7f, 0.8f, 1f, 0.2f, 0.25f);
+        game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, 70, 3.5f, 5.0f, 0.005f, Vector2.one * 7, -0.035f, -0.05f, 0.55f, 0.7f, 0.8f, 1f, 0.2f, 0.25f);
         
         game.particle_manager.CreateParticlePulse(54, position, Vector2.zero, 0f, 0f, rotation, 0.0f, scale, scale * 0.02f, 0.5f, 0.76f, 0.8f, 1f, 0.9f);
         game.particle_manager.CreateParticlePulse(53, position, Vector2.zero, 0f, 0f, rotation, 0.0f, scale, scale * 0.04f, 0.5f, 0.76f, 0.8f, 1f, 0.9f);
@@ -194,7 +194,7 @@ public class Player : EntityBase
         Vector2 mod_1 = Vector2.right * 3.5f + Vector2.up * 50f;
         Vector2 mod_2 = Vector2.right * -0.02f + Vector2.up * -0.5f;
         
-        game.particle_manager.CreatePulseBurst(21, position, 50, 6.0f, 8.0f, 0.005f, mod_1, mod_2, 0.55f, 0.7f, 0.7f, 0.9f, 0.18f, 0.2f);
+        game.particle_manager.CreatePulseBurst(ParticleType.BLOCK_2, position, 50, 6.0f, 8.0f, 0.005f, mod_1, mod_2, 0.55f, 0.7f, 0.7f, 0.9f, 0.18f, 0.2f);
         game.particle_manager.CreatePulseBurst(23, position, 35, 4.0f, 5.0f, 0.0065f, mod_1, mod_2 * 0.5f, 0.55f, 0.7f, 0.7f, 1.0f, 0.2f, 0.25f);
 
         game.camera.PlayShake(CameraShakeType.BIG_EXPLOSION, 0.75f, true);
@@ -210,8 +210,8 @@ public class Player : EntityBase
     {
         alive = false;
         
-        game.particle_manager.CreateDotPulse(4, position, 150, 0.5f, 4.0f, 0.007f, Vector2.one * 7.5f, -0.03f, -0.045f, 0.55f, 0.7f, 0.8f, 1.0f, 0.2f, 0.25f);
-        game.particle_manager.CreateDotPulse(4, position, 150, 5.0f, 5.5f, 0.006f, Vector2.one * 7.5f, -0.03f, -0.045f, 0.55f, 0.7f, 0.8f, 1.0f, 0.2f, 0.25f);
+        game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, 150, 0.5f, 4.0f, 0.007f, Vector2.one * 7.5f, -0.03f, -0.045f, 0.55f, 0.7f, 0.8f, 1.0f, 0.2f, 0.25f);
+        game.particle_manager.CreateDotPulse(ParticleType.CIRCLE_FADE, position, 150, 5.0f, 5.5f, 0.006f, Vector2.one * 7.5f, -0.03f, -0.045f, 0.55f, 0.7f, 0.8f, 1.0f, 0.2f, 0.25f);
 
         //Explosion Inner Core
         game.particle_manager.CreateParticlePulse(53, position, Vector2.zero, 0f, 0f, rotation, 0.0f, scale, scale * 0.03f, 0.5f, 0.76f, 0.85f, 1f, 0.8f);
@@ -223,7 +223,7 @@ public class Player : EntityBase
         Vector2 mod_1 = Vector2.right * 3.5f + Vector2.up * 60f;
         Vector2 mod_2 = Vector2.right * -0.02f + Vector2.up * -0.5f;
         game.particle_manager.CreatePulseBurst(22, position, 75, 6.5f, 8.5f, 0.005f, mod_1, mod_2, 0.55f, 0.7f, 0.8f, 0.9f, 0.18f, 0.2f);
-        game.particle_manager.CreatePulseBurst(21, position, 80, 3.0f, 6.0f, 0.0065f, mod_1, mod_2 * 0.5f, 0.55f, 0.7f, 0.8f, 1.0f, 0.175f, 0.25f);
+        game.particle_manager.CreatePulseBurst(ParticleType.BLOCK_2, position, 80, 3.0f, 6.0f, 0.0065f, mod_1, mod_2 * 0.5f, 0.55f, 0.7f, 0.8f, 1.0f, 0.175f, 0.25f);
 
         game.camera.PlayShake(CameraShakeType.BIG_EXPLOSION, 1.25f, true);
 
@@ -439,7 +439,7 @@ public class Player : EntityBase
                 Vector2 mod_1 = Vector2.right * 3.5f + Vector2.up * 50f;
                 Vector2 mod_2 = Vector2.right * -0.02f + Vector2.up * -0.5f;
 
-                game.particle_manager.CreateParticleStreaks(21, position, 25f, 20f, 3 + upgrade[1] / 2, rotation, mod_1, mod_2, 2f, 10f, 0.015f, 0.55f, 0.7f, 0.8f, 1f, 1.25f, 2f);
+                game.particle_manager.CreateParticleStreaks(ParticleType.BLOCK_2, position, 25f, 20f, 3 + upgrade[1] / 2, rotation, mod_1, mod_2, 2f, 10f, 0.015f, 0.55f, 0.7f, 0.8f, 1f, 1.25f, 2f);
             }
         }
 
@@ -528,8 +528,8 @@ public class Player : EntityBase
         mod_2.x = -0.04f;
         mod_2.y = -1f;
 
-        game.particle_manager.CreateParticleStreaks(21, position, 30, 20, 20, Mathf.PI, mod_1, mod_2, 2.5f, 6.5f, 0.005f, 0.55f, 0.7f, 0.8f, 1.5f, 1.5f, 2.5f);
-        game.particle_manager.CreateParticleStreaks(21, position, 30, 20, 20, 0, mod_1, mod_2, 2.5f, 6.5f, 0.005f, 0.55f, 0.7f, 0.8f, 1.5f, 1.5f, 2.5f);
+        game.particle_manager.CreateParticleStreaks(ParticleType.BLOCK_2, position, 30, 20, 20, Mathf.PI, mod_1, mod_2, 2.5f, 6.5f, 0.005f, 0.55f, 0.7f, 0.8f, 1.5f, 1.5f, 2.5f);
+        game.particle_manager.CreateParticleStreaks(ParticleType.BLOCK_2, position, 30, 20, 20, 0, mod_1, mod_2, 2.5f, 6.5f, 0.005f, 0.55f, 0.7f, 0.8f, 1.5f, 1.5f, 2.5f);
 
         mod_1.y = 55f;
         game.particle_manager.CreateParticleStreaks(9, position, 30, 30, 10, 0, mod_1, mod_2, 0, 0, 0.005f, 0.55f, 0.7f, 0.8f, 1.5f, 1.5f, 2.0f);
