@@ -84,11 +84,11 @@ namespace Crossfire.Tests
 
 			string[] names = { "CHAPTER 2", "CHAPTER 3", "CHAPTER 4", "CHAPTER 5", "???", "MAIN MENU", "ENDING", "STORY", "CHAPTER 1" };
 			Tap(KeyCode.RightArrow);
-			for (int i = 0; i < 9; i++)
+			for (int i = 0; i < AudioLayer.NUM_TRACKS; i++)
 			{
 				Tap(KeyCode.Return);
 				Assert.Equal(names[i], Shown(game, game.ui_mp_track));
-				Assert.Same(audio.music_clips[(i + 1)%9], Music(game).clip);
+				Assert.Same(audio.music_clips[(i + 1)%AudioLayer.NUM_TRACKS], Music(game).clip);
 				Assert.True(Music(game).isPlaying);
 			}
 			Tap(KeyCode.LeftArrow);

@@ -20,7 +20,7 @@ namespace Crossfire.Tests
 			int stars = 0;
 			for (int i = 0; i < game.star_pos.Length; i++)
 			{
-				if (new Rect(0f, 0f, 1280f, 720f).Contains(game.star_pos[i]))
+				if (new Rect(0f, 0f, Screen.width, Screen.height).Contains(game.star_pos[i]))
 				{
 					Assert.True(Find(game, v, uv, game.star_pos[i], 65) >= 0);
 					stars++;

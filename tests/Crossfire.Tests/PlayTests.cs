@@ -85,7 +85,7 @@ namespace Crossfire.Tests
 
 			GameHost.Press(KeyCode.UpArrow);
 			Assert.False(ship.flipped);
-			Assert.Equal(675f - ship.size, ship.position.y);
+			Assert.Equal(CrossfireGame.ARENA_BOTTOM - ship.size, ship.position.y);
 		}
 
 		[Fact]

@@ -137,7 +137,7 @@ namespace Crossfire.Tests
 			GameHost.Press(KeyCode.Return);
 			Assert.Equal(GameState.GS_LEADERBOARDS, game.game_state);
 			Assert.Equal("1. P00 - 100,000", game.leaderboard_rows[0]);
-			Assert.Equal(10, game.leaderboard_rows.Length);
+			Assert.Equal(CrossfireGame.LEADERBOARD_PAGE_SIZE, game.leaderboard_rows.Length);
 			Assert.Equal(2, game.leaderboard_last_page);
 
 			// From BACK: up to DOWN (next page), then the filter arrow, then the board arrow

@@ -13,7 +13,7 @@ namespace Crossfire.Tests
 		{
 			CrossfireGame game = GameHost.NewPlayer();
 			Rect r = game.menu_rect[2];
-			Input.HostMouse(640f, 720f - (r.y + r.height / 2f));
+			Input.HostMouse(640f, Screen.height - (r.y + r.height / 2f));
 			GameHost.Frames(5);
 
 			List<int> play = new List<int>();
@@ -53,10 +53,10 @@ namespace Crossfire.Tests
 			Assert.InRange(popup.death_timer, 2.4f, 2.5f);
 			GameHost.Frames(135);
 			Assert.True(popup.active);
-			Assert.Equal("UNLOCKED-ORBSHOWER", Text(game, new Rect(0f, popup.position.y - 15f, 1280f, 30f), null));
+			Assert.Equal("UNLOCKED-ORBSHOWER", Text(game, new Rect(0f, popup.position.y - 15f, Screen.width, 30f), null));
 			GameHost.Frames(20);
 			Assert.False(popup.active);
-			Assert.Equal("", Text(game, new Rect(0f, popup.position.y - 15f, 1280f, 30f), null));
+			Assert.Equal("", Text(game, new Rect(0f, popup.position.y - 15f, Screen.width, 30f), null));
 		}
 
 		[Fact]
@@ -68,7 +68,7 @@ namespace Crossfire.Tests
 
 			// The backdrop (depth 1000) is created after the screen title (7500).
 			List<int> title = new List<int>();
-			Assert.Equal("CHAPTERSELECT", Text(game, new Rect(0f, 40f, 1280f, 40f), title));
+			Assert.Equal("CHAPTERSELECT", Text(game, new Rect(0f, 40f, Screen.width, 40f), title));
 			Vector3[] v = game.render_layer.mesh.vertices;
 			int backdrop = -1;
 			for (int q = 0; q < game.last_quad_count && backdrop < 0; q++)
@@ -124,7 +124,7 @@ namespace Crossfire.Tests
 			StringBuilder sb = new StringBuilder();
 			for (int q = 0; q < g.last_quad_count; q++)
 			{
-				Vector2 center = new Vector2((v[q * 4].x + v[q * 4 + 2].x) * 0.5f + 640f, 360f - (v[q * 4].y + v[q * 4 + 2].y) * 0.5f);
+				Vector2 center = new Vector2((v[q * 4].x + v[q * 4 + 2].x) * 0.5f + CrossfireGame.SCREEN_CENTER.x, CrossfireGame.SCREEN_CENTER.y - (v[q * 4].y + v[q * 4 + 2].y) * 0.5f);
 				if (!r.Contains(center))
 					continue;
 				for (int c = 33; c < CrossfireGame.NUM_TEXT_CHARS; c++)

@@ -324,7 +324,7 @@ namespace Crossfire.Tests
 			{
 				if (w > 0) Clear(game, waves[w]);
 				Spawned(game);
-				bool[,] cell = new bool[6, 12];
+				bool[,] cell = new bool[RowManager.ROWS, RowManager.COLUMNS];
 				int generators = 0, megas = 0, drones = 0;
 				foreach (Enemy e in game.enemy_manager.enemy)
 				{
